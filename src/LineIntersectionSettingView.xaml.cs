@@ -1,0 +1,23 @@
+using Aurora.View;
+using MilPattern;
+using System.Windows.Controls;
+
+namespace MilUI
+{
+    /// <summary>
+    /// LineIntersectionSettingView.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class LineIntersectionSettingView : UserControl
+    {
+        /// <summary>
+        /// 생성자
+        /// </summary>
+        public LineIntersectionSettingView()
+        {
+            // Builds the two line blocks declared in the XAML; the named fields stay null until
+            // this runs.
+            InitializeComponent();
+        }
+    }
+
+}

@@ -1,0 +1,43 @@
+using Aurora.View;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shapes;
+using VisionCommon;
+
+namespace MilUI
+{
+    /// <summary>
+    /// LineIntersectionSettingWindow.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class LineIntersectionSettingWindow : Window, IPatternSettingWindow
+    {
+        #region IPatternSettingWindow
+        public string WINDOW_TITLE
+        {
+            get { return "Line Intersection"; }
+        }
+        #endregion
+        public LineIntersectionSettingWindow(PatternAgentBase patternAgent, PatternInfo patternInfo, CameraDisplay milCameraDisplay, FovInfo fovInfo)
+        {
+            // InitializeComponent must run first, because the named view field is null until it
+            // does.
+            InitializeComponent();
+            SetTitle();
+            this.lineIntersectionSettingView.DataContext = new LineIntersectionSettingViewModel(patternAgent, patternInfo, milCameraDisplay, fovInfo);
+        }
+
+        #region IPatternSettingWindow
+        public void SetTitle()
+        {
+            this.Title = WINDOW_TITLE;
+        }
+        public void ResetPosition()
+        {
+            // The ratios 0.6 and 0.05 go to WindowUtil as left and top fractions of the main
+            // window.
+            this.Left = WindowUtil.GetLeftWithRatioOnMainWindow(0.6);
+            this.Top = WindowUtil.GetTopWithRatioOnMainWindow(0.05);
+        }
+        #endregion
+    }
+}

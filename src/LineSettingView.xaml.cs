@@ -1,0 +1,42 @@
+using System;
+using System.Windows.Controls;
+
+namespace MilUI
+{
+    public partial class LineSettingView : UserControl, IDisposable
+    {
+        public LineSettingView()
+        {
+            InitializeComponent();
+            // Runs after InitializeComponent, which creates sliderRoiAngle.
+            SetEventHandler();
+        }
+
+        //?А벤??설정
+        private void SetEventHandler()
+        {
+            sliderRoiAngle.SliderChangedEvent += SliderChangedEventHandler;
+        }
+
+        //?А벤???´무
+        private void ClearEventHandler()
+        {
+            sliderRoiAngle.SliderChangedEvent -= SliderChangedEventHandler;
+        }
+
+        /// <summary>
+        /// DataContext must be a LineSettingViewModel; otherwise the cast yields null and the call
+        /// throws.
+        /// </summary>
+        public void SliderChangedEventHandler(object sender, EventArgs e)
+        {
+            (this.DataContext as LineSettingViewModel).UpdateAngleOfFindRoi(sliderRoiAngle.KeyValue);
+        }
+
+        public void Dispose()
+        {
+            ClearEventHandler();
+        }
+
+    }
+}

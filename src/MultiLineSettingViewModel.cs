@@ -1,0 +1,365 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using Aurora;
+using Aurora.View;
+using Aurora.Api;
+using Aurora.Api.DataType;
+using MilCommon;
+using MilPattern;
+using Matrox.MatroxImagingLibrary;
+using VisionCommon;
+using VisionCommonUI;
+
+namespace MilUI
+{
+    public class MultiLineSettingViewModel : NotifyPropertyChangedBase, IGraEventSubscriber
+    {
+        private Logger _logger = new Logger("LineSettingViewModel");
+
+        #region UI Bind Item Lists
+        public IEnumerable<eModelType> ModelTypeItems { get; } = Enum.GetValues(typeof(eModelType)).Cast<eModelType>();
+        public IEnumerable<eMilSpeed> SpeedItems { get; } = Enum.GetValues(typeof(eMilSpeed)).Cast<eMilSpeed>();
+        public IEnumerable<eMilDetailLevel> DetailLevelItems { get; } = Enum.GetValues(typeof(eMilDetailLevel)).Cast<eMilDetailLevel>();
+        public IEnumerable<eMilAccuracy> AccuracyItems { get; } = Enum.GetValues(typeof(eMilAccuracy)).Cast<eMilAccuracy>();
+        #endregion
+
+        bool _isPatternRegistered;
+        bool _isSubPatternRegistered;
+        bool _isSubPatternNotRegistered;
+
+        public ICommand CMD_VisibleChanged { get; }
+        public ICommand CMD_Copy { get; }
+        public ICommand CMD_Create { get; }
+        public ICommand CMD_Save { get; }
+        public ICommand CMD_Cancel { get; }
+        public ICommand CMD_Delete { get; }
+        public ICommand CMD_SetLight { get; }
+        public ICommand CMD_SetPreProc { get; }
+        public ICommand CMD_SetFindROI { get; }
+        public ICommand CMD_FindPattern { get; }
+        public bool IsSubPattern { get; set; }
+        public bool IsPatternRegistered { get => _isPatternRegistered; set => SetProperty(ref _isPatternRegistered, value); }
+        public bool IsSubPatternRegistered { get => _isSubPatternRegistered; set => SetProperty(ref _isSubPatternRegistered, value); }
+        public bool IsSubPatternNotRegistered { get => _isSubPatternNotRegistered; set => SetProperty(ref _isSubPatternNotRegistered, value); }
+        public PatternInfo PatternInfo { get => _patternInfo; set => SetProperty(ref _patternInfo, value); }
+        public LineFinderRunParam RunParam { get => _runParam; set => SetProperty(ref _runParam, value); }
+        public IEnumerable<int> FixturePatterns { get => _fixturePatterns; set => SetProperty(ref _fixturePatterns, value); }
+
+        private PatternInfo _patternInfo;
+        private LineFinderRunParam _runParam;
+        private IEnumerable<int> _fixturePatterns;
+
+        private PatternAgentBase _patternAgent;
+        private CameraDisplay _cameraDisplay;
+        private FovInfo _fovInfo;
+
+        private System.Windows.Window _childWindow = null;
+        private List<MIL_ID> roi_num;
+
+        public MultiLineSettingViewModel(PatternAgentBase patternAgent, PatternInfo patternInfo, CameraDisplay milcameraDisplay, FovInfo fovInfo)
+        {
+            _patternAgent = patternAgent;
+            _patternInfo = patternInfo;
+            _cameraDisplay = milcameraDisplay;
+            _fovInfo = fovInfo;
+
+            // Whether this is a sub pattern is fixed here from the index and never rechecked, so
+            // the sub-pattern button states depend on it for the dialog's lifetime.
+            IsSubPattern = PatternConstants.IsSubPattern(_patternInfo.GetPatternIndex());
+
+            CMD_VisibleChanged = new DelegateCommand(VisibleChanged);
+            CMD_Copy = new DelegateCommand(Copy);
+            CMD_Create = new DelegateCommand(Create);
+            CMD_Save = new DelegateCommand(Save);
+            CMD_Cancel = new DelegateCommand(Cancel);
+            CMD_Delete = new DelegateCommand(Delete);
+            CMD_SetLight = new DelegateCommand(SetLight);
+            CMD_SetPreProc = new DelegateCommand(SetPreProc);
+            CMD_SetFindROI = new DelegateCommand(SetFindROI);
+            CMD_FindPattern = new DelegateCommand(FindPattern);
+
+            Update();
+
+            // Subscribing last means angle callbacks cannot arrive before RunParam is set by
+            // Update.
+            _cameraDisplay.SetGraEventSubscriber(_patternInfo, this);
+        }
+
+        private void Update()
+        {
+            InitRegistered();
+            InitRunParam();
+            InitFixturePatterns();
+            UpdateControlButtons(IsPatternRegistered);
+        }
+
+        public void InitRegistered()
+        {
+            IsPatternRegistered = _patternAgent.IsPatternExist(_patternInfo.GetPatternIndex());
+        }
+
+        public void InitRunParam()
+        {
+            if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()))
+                RunParam = _patternAgent.GetRunParam(_patternInfo) as LineFinderRunParam;
+            else
+                RunParam = new LineFinderRunParam();
+        }
+
+        public void InitFixturePatterns()
+        {
+            FixturePatterns = _patternAgent.GetFixturePatternIndexListForFov(_patternInfo);
+        }
+
+        /// <summary>
+        /// The two sub flags are both false for a main pattern; for a sub pattern exactly one of
+        /// them is true.
+        /// </summary>
+        private void UpdateControlButtons(bool isPatternRegistered)
+        {
+            IsPatternRegistered = isPatternRegistered;
+            IsSubPatternRegistered = IsSubPattern && isPatternRegistered;
+            IsSubPatternNotRegistered = IsSubPattern && !isPatternRegistered;
+        }
+
+        private void VisibleChanged(object obj)
+        {
+            // The command parameter is expected to be a bool visibility flag; any other type makes
+            // this cast throw.
+            var flag = (bool)obj;
+
+            // On hide, the preprocessing window is closed and find graphics cleared; on show, old
+            // find and measure graphics are cleared so stale results are not shown.
+            if (flag == false)
+            {
+                CloseChildWindow();
+                ClosingWindow();
+            }
+            else
+            {
+                _cameraDisplay.ClearFindGraphics();
+                _cameraDisplay.ClearMeasureGraphics();
+            }
+        }
+
+        private void Copy(object obj)
+        {
+            MessageBoxResult result = MessageBoxUtil.ShowMessageBoxQuestion(Resources.StrTokens.MSG_Q_CopyPatternZero);
+            if (result == MessageBoxResult.Yes)
+            {
+                // The copy source is the main pattern for this index, so a sub pattern takes the
+                // main pattern's settings.
+                PatternInfo pi = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
+                int ret = _patternAgent.CopyPattern(pi.GetPatternIndex(), _patternInfo.GetPatternIndex());
+                // Zero means success; on any other value nothing in the dialog is refreshed and no
+                // message is shown.
+                if (ret == 0)
+                {
+                    InitRunParam();
+                    InitFixturePatterns();
+                    UpdateControlButtons(true);
+                    MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_CopyCompleted);
+                }
+            }
+        }
+
+        private void Create(object obj)
+        {
+            // Create does nothing if the pattern already exists, and the pattern is saved only
+            // after creation returns zero.
+            if (!_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()))
+            {
+                int ret = _patternAgent.Create(_patternInfo);
+                if (ret == 0)
+                {
+                    ret = _patternAgent.Save(_patternInfo);
+                    if (ret == 0)
+                    {
+                        InitRunParam();
+                        InitFixturePatterns();
+                        UpdateControlButtons(true);
+                        MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_RegisterCompleted);
+                    }
+                }
+            }
+        }
+
+        private void Save(object obj)
+        {
+            Save();
+            MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_SaveCompleted);
+        }
+
+        public void Save()
+        {
+            int ret;
+            var mainPatterns = _patternAgent.GetMainPatterns(_patternInfo);
+            var subPatterns = _patternAgent.GetSubPatterns(_patternInfo);
+
+            var _target_patterns = new List<PatternInfo>();
+            _target_patterns.AddRange(mainPatterns);
+            _target_patterns.AddRange(subPatterns);
+
+            // Every main and sub pattern tied to this pattern is saved, not only the one open
+            // here, so a single save writes back all find regions shown.
+            for (int i = 0; i < _target_patterns.Count; i++)
+            {
+                var rp = _patternAgent.GetRunParam(_target_patterns[i]) as LineFinderRunParam;
+                // The find region is read back from the display by position, so entry i of the
+                // combined main-then-sub list pairs with the i-th region handle; keep both lists
+                // in the same order.
+                rp.FindROI = _cameraDisplay.GetFindRoi(roi_num[i]).Clone() as ROI;
+                ret = _patternAgent.SetRunParam(_target_patterns[i], rp);
+                // Return codes from SetRunParam and Save are overwritten each pass and not
+                // checked, so one failing pattern does not stop the rest.
+                ret = _patternAgent.Save(_target_patterns[i]);
+            }
+        }
+
+        private void Cancel(object obj)
+        {
+            CloseChildWindow();
+            ClosingWindow();
+            CloseWindow(obj);
+        }
+
+        private void Delete(object obj)
+        {
+            MessageBoxResult result = MessageBoxUtil.ShowMessageBoxQuestion(Resources.StrTokens.MSG_Q_Delete);
+            if (result == MessageBoxResult.Yes)
+            {
+                if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()))
+                {
+                    int ret = _patternAgent.Remove(_patternInfo);
+                    // Only the button state is updated after removal; RunParam keeps the removed
+                    // pattern's values until reloaded.
+                    if (ret == 0)
+                    {
+                        UpdateControlButtons(false);
+                    }
+                }
+            }
+        }
+
+        private void ClosingWindow()
+        {
+            _cameraDisplay.ClearFindGraphics();
+        }
+
+        private void CloseWindow(object obj)
+        {
+            var window = obj as Window;
+            if (window != null)
+                window.Close();
+        }
+
+        private void CloseChildWindow()
+        {
+            if (_childWindow != null)
+                _childWindow.Close();
+        }
+
+        private void SetLight(object obj)
+        {
+            PatternLightWindowManager.ShowLightSettingWindow(_fovInfo, _patternInfo);
+        }
+
+        private void SetPreProc(object obj)
+        {
+            // Only one preprocessing window is kept; a second request restores and repositions it
+            // instead of opening another.
+            if (_childWindow == null)
+            {
+                _childWindow = new PreProcessingWindow(_patternInfo, _cameraDisplay);
+                (_childWindow as IPatternSettingWindow).ResetPosition();
+                // Clearing the reference on close lets the next request build a fresh window.
+                _childWindow.Closed += OnWindowClosed;
+                _childWindow.Owner = Application.Current.MainWindow;
+                _childWindow.Show();
+            }
+            else
+                ResetWindow();
+        }
+
+        private void ResetWindow()
+        {
+            if (_childWindow.WindowState == WindowState.Minimized)
+                _childWindow.WindowState = WindowState.Normal;
+            (_childWindow as IPatternSettingWindow).ResetPosition();
+        }
+
+        private void OnWindowClosed(object sender, EventArgs e)
+        {
+            _childWindow = null;
+        }
+        private void SetFindROI(object obj)
+        {
+        }
+
+        private ROI GetFindROIFromRunParam(ImageSize imageSize, LineFinderRunParam runParam)
+        {
+            if (0 < runParam.FindROI.Width && runParam.FindROI.Width < imageSize.Width &&
+                0 < runParam.FindROI.Height && runParam.FindROI.Height < imageSize.Height)
+            {
+                return runParam.FindROI.Clone() as ROI;
+            }
+            else
+                return new ROI(new ImagePoint(imageSize.Width * 0.5, imageSize.Height * 0.5), 100, 300, Angle.CreateWithDegree(0));
+        }
+
+        public void UpdateAngleOfFindRoi(double roiAngle)
+        {
+            _cameraDisplay.UpdateAngleOfFindRoi(roiAngle);
+        }
+
+        private void FindPattern(object obj)
+        {
+            // A pattern that is not activated is not searched, and the display keeps its current
+            // graphics.
+            if (!_patternInfo.IsActivated)
+            {
+                MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_PatternNotActivated);
+                return;
+            }
+
+            if (_cameraDisplay != null)
+            {
+                var image = _cameraDisplay.GetImage();
+                PatternResult pr;
+
+                // Old graphics are cleared before the find so the drawing shows only this result.
+                _cameraDisplay.ClearFindGraphics();
+                _cameraDisplay.ClearMeasureGraphics();
+
+                pr = _patternAgent.Find(_patternInfo, image);
+                _patternAgent.Draw(_patternInfo, pr, _cameraDisplay);
+
+                // The result is drawn even when not found, before the error is shown.
+                if (pr.Status == eFoundStatus.NotFound)
+                    MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_PatternNotFound);
+            }
+        }
+
+        public void UpdateAngleOfRoi(eGraRoiType graRoiType, object param)
+        {
+            var angle = 0.0;
+
+            // Only find-region angle changes are taken; other region types are ignored and the
+            // param is not cast.
+            if (graRoiType == eGraRoiType.FindROI)
+            {
+                angle = (double)param;
+                // The angle is kept to one decimal degree, e.g. 12.347 becomes 12.3, so the stored
+                // value matches what the dialog shows.
+                RunParam.FindROI.Angle.Degree = Math.Round(angle, 1);
+
+                // The angle is changed inside the existing RunParam, so the reference stays the
+                // same; this explicit notice makes bindings read the new angle.
+                NotifyPropertyChanged(nameof(RunParam));
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MilUI
+{
+    public partial class PatternMatchingSettingView : UserControl
+    {
+        public PatternMatchingSettingView()
+        {
+            // Loads the XAML markup and names the root; without it the control stays empty.
+            InitializeComponent();
+        }
+    }
+}

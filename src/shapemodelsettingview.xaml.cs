@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MilUI
+{
+    /// <summary>
+    /// ShapeModelSettingView.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class ShapeModelSettingView : UserControl
+    {
+        /// <summary>
+        /// Host with an empty grid and no handlers of its own.
+        /// </summary>
+        public ShapeModelSettingView()
+        {
+            InitializeComponent();
+        }
+    }
+}
