@@ -11,7 +11,6 @@ using MilEnv;
 using MilFinder;
 using MilPattern;
 using MilPrim;
-using MilUI.Pattern;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,3 @@
-using MilUI.ValidationRules;
 using System;
 using System.ComponentModel;
 using System.Windows;

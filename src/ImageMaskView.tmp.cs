@@ -1,0 +1,7 @@
+namespace MilUI
+{
+    public class ImageMaskView : System.Windows.Controls.UserControl
+    {
+        public ImageMaskView(VisionCommon.PatternAgentBase a, VisionCommon.PatternInfo p) { }
+    }
+}

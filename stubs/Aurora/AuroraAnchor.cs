@@ -1,0 +1,6 @@
+namespace Aurora
+{
+    public class AuroraAnchor
+    {
+    }
+}

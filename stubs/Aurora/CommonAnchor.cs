@@ -1,0 +1,6 @@
+namespace Aurora.View.Common
+{
+    public class CommonAnchor
+    {
+    }
+}

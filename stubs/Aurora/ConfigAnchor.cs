@@ -1,0 +1,6 @@
+namespace Aurora.Api.Config
+{
+    public class ConfigAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Aurora.Api
+{
+    public class EventMessage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Aurora.Api.DataType
+{
+    public class ImageSize
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Aurora.View
+{
+    public class NotifyPropertyChangedBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Aurora.Api.Devices
+{
+    public class Position
+    {
+    }
+}

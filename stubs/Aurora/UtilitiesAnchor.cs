@@ -1,0 +1,6 @@
+namespace Aurora.Api.Utilities
+{
+    public class UtilitiesAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AuroraUIComponent.ImageBoardBase
+{
+    public class ImageBoardBaseAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AuroraUIComponent.UserControls
+{
+    public class UCKeyValue : System.Windows.Controls.UserControl
+    {
+    }
+}

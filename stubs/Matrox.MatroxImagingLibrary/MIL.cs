@@ -1,0 +1,6 @@
+namespace Matrox.MatroxImagingLibrary
+{
+    public class MIL
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace Matrox.MatroxImagingLibrary
+{
+    public delegate MIL_INT MIL_DISP_HOOK_FUNCTION_PTR(MIL_INT HookType, MIL_ID EventId, System.IntPtr UserDataPtr);
+    public delegate MIL_INT MIL_GRA_HOOK_FUNCTION_PTR(MIL_INT HookType, MIL_ID EventId, System.IntPtr UserDataPtr);
+}

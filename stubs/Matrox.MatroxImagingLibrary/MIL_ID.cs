@@ -1,0 +1,6 @@
+namespace Matrox.MatroxImagingLibrary
+{
+    public struct MIL_ID
+    {
+    }
+}

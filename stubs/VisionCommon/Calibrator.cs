@@ -1,0 +1,6 @@
+namespace VisionCalibrator
+{
+    public class Calibrator
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Actions
+{
+    public enum CustomGraphicAttribute
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommon.Datas
+{
+    public class DatasAnchor
+    {
+    }
+}

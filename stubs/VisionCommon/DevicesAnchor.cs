@@ -1,0 +1,6 @@
+namespace VisionCommon.Devices
+{
+    public class DevicesAnchor
+    {
+    }
+}

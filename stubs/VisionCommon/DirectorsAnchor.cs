@@ -1,0 +1,6 @@
+namespace VisionCommon.Directors
+{
+    public class DirectorsAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommon.Events
+{
+    public class EventsAnchor
+    {
+    }
+}

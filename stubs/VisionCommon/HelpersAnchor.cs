@@ -1,0 +1,6 @@
+namespace VisionCommon.Helpers
+{
+    public class HelpersAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommon.Input
+{
+    public class InputAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionInspector
+{
+    public enum InspStatus
+    {
+    }
+}

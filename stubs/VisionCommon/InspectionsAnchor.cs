@@ -1,0 +1,6 @@
+namespace VisionCommon.Inspections
+{
+    public class InspectionsAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommon.Pattern.LightParam
+{
+    public class LightParamAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MilBase
+{
+    public class MilBaseAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MilDevice
+{
+    public class MilDeviceAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MilDisplay
+{
+    public class MilDisplayAnchor
+    {
+    }
+}

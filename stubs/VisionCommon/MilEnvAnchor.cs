@@ -1,0 +1,6 @@
+namespace MilEnv
+{
+    public class MilEnvAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MilFinder
+{
+    public class MilFinderAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MilPrim
+{
+    public class MilPrimAnchor
+    {
+    }
+}

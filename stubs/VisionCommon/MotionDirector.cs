@@ -1,0 +1,6 @@
+namespace VisionDirector
+{
+    public class MotionDirector
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommon.PatternFinderImpl
+{
+    public class PatternFinderImplAnchor
+    {
+    }
+}

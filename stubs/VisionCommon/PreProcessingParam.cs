@@ -1,0 +1,6 @@
+namespace MilPattern
+{
+    public class PreProcessingParam
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionSequence.Pattern
+{
+    public class SequencePatternAnchor
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace VisionCommon
+{
+    public enum eColor
+    {
+        Red,
+        FindRoi,
+    }
+}

@@ -1,0 +1,8 @@
+namespace VisionCommon
+{
+    public enum eGraphicToClear
+    {
+        All,
+        Measure,
+    }
+}

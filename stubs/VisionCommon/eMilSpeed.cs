@@ -1,0 +1,6 @@
+namespace MilCommon
+{
+    public enum eMilSpeed
+    {
+    }
+}

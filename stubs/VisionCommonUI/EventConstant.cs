@@ -1,0 +1,6 @@
+namespace VisionCommonUI
+{
+    public static class EventConstant
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommonUI.Setting.PatternSetting.Interface
+{
+    public class InterfaceAnchor
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MilDeviceUI
+{
+    public class MilDeviceUIAnchor
+    {
+    }
+}

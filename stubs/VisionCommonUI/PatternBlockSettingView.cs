@@ -1,0 +1,6 @@
+namespace VisionCommonUI
+{
+    public class PatternBlockSettingView : System.Windows.Controls.UserControl
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MilVisionCommonUI.Pattern
+{
+    public class PatternBlockSettingViewModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommonUI.Resources
+{
+    public class StrTokens
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VisionCommonUI
+{
+    public class UCContentSlider : System.Windows.Controls.UserControl
+    {
+    }
+}
