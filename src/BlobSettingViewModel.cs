@@ -18,6 +18,7 @@ using System.Windows.Input;
 using VisionCommon;
 
 using VisionCommonUI;
+using Resources = VisionCommonUI.Resources;
 
 namespace MilUI
 {

@@ -18,6 +18,7 @@ using System.Windows.Input;
 using VisionCommon;
 
 using VisionCommonUI;
+using Resources = VisionCommonUI.Resources;
 
 namespace MilUI
 {
@@ -335,11 +336,11 @@ namespace MilUI
         #endregion
 
         /// <summary>
-        /// Only CLEAR events are handled. The param must be a boxed double, or the cast throws.
+        /// Only FindRoi events are handled. The param must be a boxed double, or the cast throws.
         /// </summary>
         public void UpdateAngleOfRoi(eGraRoiType graRoiType, object param)
         {
-            if (graRoiType == eGraRoiType.CLEAR)
+            if (graRoiType == eGraRoiType.FindRoi)
             {
                 // The angle is rounded to one decimal, e.g. 12.345 becomes 12.3.
                 RunParam.FindROI.Angle.Degree = Math.Round((double)param, 1);

@@ -21,6 +21,20 @@ namespace MilUI {
 
         private readonly Logger _logger;
 
+        public CamPatternListViewModel(FovInfo fovInfo, CameraView cameraView)
+            : base(fovInfo, 10)
+        {
+            _SubSysInfo = fovInfo.ToSubSysInfo();
+            _FovInfo = fovInfo;
+            _FovRecipe = VisionRecipeManager.GetFovRecipe(fovInfo);
+            _CameraView = cameraView;
+            _CamId = _FovRecipe.CamRecipe.CamId;
+            _logger = new Logger("CamPatternListVM");
+
+            _patternAgent = CamPatternAgentManager.GetAgent(_CamId);
+            InitPatternList(0);
+        }
+
         /// <summary>
         /// Every new slot starts as NoPattern. Registration refuses to save that type, so the user
         /// has to pick a real type first.

@@ -478,7 +478,7 @@ namespace MilUI
         {
             switch (graRoiType)
             {
-                case eGraRoiType.FIND_ROI:
+                case eGraRoiType.FindRoi:
                     RunParam.FindROI.Angle.Degree = Math.Round((double)param, 1);
                     NotifyPropertyChanged("RunParam");
                     break;

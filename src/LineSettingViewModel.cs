@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Input;
 using VisionCommon;
 using VisionCommonUI;
+using Resources = VisionCommonUI.Resources;
 
 namespace MilUI
 {

@@ -12,7 +12,7 @@ namespace MilUI
         #region IPatternSettingWindow
         public string WINDOW_TITLE
         {
-            get { return "Line Intersection"; }
+            get { return "Line Width"; }
         }
         #endregion
         public LineWidthSettingWindow(PatternAgentBase patternAgent, PatternInfo patternInfo, CameraDisplay milCameraDisplay, FovInfo fovInfo)

@@ -12,6 +12,7 @@ using MilPattern;
 using Matrox.MatroxImagingLibrary;
 using VisionCommon;
 using VisionCommonUI;
+using Resources = VisionCommonUI.Resources;
 
 namespace MilUI
 {
@@ -57,7 +58,7 @@ namespace MilUI
         private FovInfo _fovInfo;
 
         private System.Windows.Window _childWindow = null;
-        private List<MIL_ID> roi_num;
+        private Dictionary<int, MIL_INT> roi_num;
 
         public MultiLineSettingViewModel(PatternAgentBase patternAgent, PatternInfo patternInfo, CameraDisplay milcameraDisplay, FovInfo fovInfo)
         {
@@ -297,6 +298,15 @@ namespace MilUI
         }
         private void SetFindROI(object obj)
         {
+            _cameraDisplay.SetCurrentPatternInfo(_patternInfo);
+            MIL_ID image = _cameraDisplay.GetImage();
+            if (image != MIL.M_NULL)
+            {
+                ImageSize imageSize = MilEnvironment.GetImageSize(image);
+                var patterns = _patternAgent.GetMainPatterns(_patternInfo).Concat(_patternAgent.GetSubPatterns(_patternInfo));
+                var rois = patterns.Select((p, i) => (i, GetFindROIFromRunParam(imageSize, _patternAgent.GetRunParam(p) as LineFinderRunParam))).ToList();
+                _cameraDisplay.AddFindMultiRoi(rois, out roi_num, true);
+            }
         }
 
         private ROI GetFindROIFromRunParam(ImageSize imageSize, LineFinderRunParam runParam)
@@ -349,7 +359,7 @@ namespace MilUI
 
             // Only find-region angle changes are taken; other region types are ignored and the
             // param is not cast.
-            if (graRoiType == eGraRoiType.FindROI)
+            if (graRoiType == eGraRoiType.FindRoi)
             {
                 angle = (double)param;
                 // The angle is kept to one decimal degree, e.g. 12.347 becomes 12.3, so the stored

@@ -96,7 +96,7 @@ namespace MilUI
                         // stay paired.
                         regionNo++;
                     }
-                    MessageBoxUtil.ShowMessageBoxOk(MilUI.Resources.StrTokens.MSG_O_SaveCompleted);
+                    MessageBoxUtil.ShowMessageBoxOk(VisionCommonUI.Resources.StrTokens.MSG_O_SaveCompleted);
                 }
                 catch (Exception ex)
                 {
@@ -113,10 +113,10 @@ namespace MilUI
         {
             if (IsClearOthersEnabled())
             {
-                return MilUI.Resources.StrTokens.MSG_W_AllSubPatternRemoved + "\n" + MilUI.Resources.StrTokens.MSG_Q_ApplyMaskToSubPatterns;
+                return VisionCommonUI.Resources.StrTokens.MSG_W_AllSubPatternRemoved + "\n" + VisionCommonUI.Resources.StrTokens.MSG_Q_ApplyMaskToSubPatterns;
             }
 
-            return MilUI.Resources.StrTokens.MSG_Q_ApplyMaskToSubPatterns;
+            return VisionCommonUI.Resources.StrTokens.MSG_Q_ApplyMaskToSubPatterns;
         }
 
         private bool IsClearOthersEnabled()

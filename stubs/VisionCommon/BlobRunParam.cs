@@ -1,6 +1,7 @@
+// Stand-in for the framework's blob run parameters (MilPattern).
 namespace MilPattern
 {
-    public class BlobRunParam
+    public class BlobRunParam : RunParamBase
     {
     }
 }

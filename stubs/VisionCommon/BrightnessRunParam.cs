@@ -1,6 +1,7 @@
+// Stand-in for the framework's brightness run parameters (MilPattern).
 namespace MilPattern
 {
-    public class BrightnessRunParam
+    public class BrightnessRunParam : RunParamBase
     {
     }
 }

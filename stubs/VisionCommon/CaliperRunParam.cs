@@ -1,6 +1,7 @@
+// Stand-in for the framework's caliper run parameters (MilPattern).
 namespace MilPattern
 {
-    public class CaliperRunParam
+    public class CaliperRunParam : RunParamBase
     {
     }
 }

@@ -1,6 +1,7 @@
+// Stand-in for the framework's barcode run parameters (MilPattern).
 namespace MilPattern
 {
-    public class CodeRunParam
+    public class CodeRunParam : RunParamBase
     {
     }
 }

@@ -1,6 +1,7 @@
+// Stand-in for the framework's edge finder run parameters (MilPattern).
 namespace MilPattern
 {
-    public class EdgeFinderRunParam
+    public class EdgeFinderRunParam : RunParamBase
     {
     }
 }

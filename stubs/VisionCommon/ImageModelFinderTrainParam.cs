@@ -1,6 +1,7 @@
+// Stand-in for MIL's image model finder train parameters (MilPattern).
 namespace MilPattern
 {
-    public class ImageModelFinderTrainParam
+    public class ImageModelFinderTrainParam : ImageTrainParam
     {
     }
 }

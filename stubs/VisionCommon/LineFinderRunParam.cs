@@ -1,6 +1,7 @@
+// Stand-in for the framework's line finder run parameters (MilPattern).
 namespace MilPattern
 {
-    public class LineFinderRunParam
+    public class LineFinderRunParam : RunParamBase
     {
     }
 }

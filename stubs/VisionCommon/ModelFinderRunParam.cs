@@ -1,6 +1,7 @@
+// Stand-in for MIL's model finder run parameters (MilPattern).
 namespace MilPattern
 {
-    public class ModelFinderRunParam
+    public class ModelFinderRunParam : RunParamBase
     {
     }
 }

@@ -1,6 +1,7 @@
+// Stand-in for MIL's pattern matching run parameters (MilPattern).
 namespace MilPattern
 {
-    public class PatternMatchingRunParam
+    public class PatternMatchingRunParam : RunParamBase
     {
     }
 }

@@ -1,6 +1,7 @@
+// Stand-in for MIL's pattern matching train parameters (MilPattern).
 namespace MilPattern
 {
-    public class PatternMatchingTrainParam
+    public class PatternMatchingTrainParam : ImageTrainParam
     {
     }
 }

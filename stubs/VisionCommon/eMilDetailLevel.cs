@@ -1,6 +1,10 @@
+// Stand-in for MIL's detail level setting (MilCommon).
 namespace MilCommon
 {
     public enum eMilDetailLevel
     {
+        MEDIUM,
+        HIGH,
+        VERY_HIGH,
     }
 }

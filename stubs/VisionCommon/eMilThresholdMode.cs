@@ -1,6 +1,9 @@
+// Stand-in for MIL's code threshold mode (MilCommon).
 namespace MilCommon
 {
     public enum eMilThresholdMode
     {
+        AUTO,
+        ADAPTIVE,
     }
 }

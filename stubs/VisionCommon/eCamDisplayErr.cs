@@ -1,0 +1,9 @@
+// Stand-in for the vision framework's camera display result codes (VisionCommon).
+namespace VisionCommon
+{
+    public enum eCamDisplayErr
+    {
+        OK = 0,
+        FAIL = -1,
+    }
+}

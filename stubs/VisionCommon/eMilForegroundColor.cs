@@ -1,0 +1,9 @@
+// Stand-in for MIL's binarization foreground (MilCommon).
+namespace MilCommon
+{
+    public enum eMilForegroundColor
+    {
+        Black,
+        White,
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the framework's edge polarity (MilPattern).
+namespace MilPattern
+{
+    public enum ePolarity
+    {
+        Positive,
+        Negative,
+        Any,
+    }
+}
