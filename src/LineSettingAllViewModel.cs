@@ -131,7 +131,7 @@ namespace MilUI
             int idx = Convert.ToInt32(subid.Param);
             IDX = idx.ToString();
 
-            var mainPatternList = _patternAgent.GetMainPatterns(_patternInfo);
+            var mainPatternList = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId());
             var subPatternList = _patternAgent.GetSubPatterns(_patternInfo);
             List<PatternInfo> patternInfoList = new List<PatternInfo>();
             patternInfoList.AddRange(mainPatternList);
@@ -270,7 +270,7 @@ namespace MilUI
         /// </summary>
         public void Save()
         {
-            var mainPatternList = _patternAgent.GetMainPatterns(_patternInfo);
+            var mainPatternList = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId());
             var subPatternList = _patternAgent.GetSubPatterns(_patternInfo);
             List<PatternInfo> patternInfoList = new List<PatternInfo>();
             patternInfoList.AddRange(mainPatternList);

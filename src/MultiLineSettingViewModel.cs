@@ -197,7 +197,7 @@ namespace MilUI
         public void Save()
         {
             int ret;
-            var mainPatterns = _patternAgent.GetMainPatterns(_patternInfo);
+            var mainPatterns = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId());
             var subPatterns = _patternAgent.GetSubPatterns(_patternInfo);
 
             var _target_patterns = new List<PatternInfo>();
@@ -303,7 +303,7 @@ namespace MilUI
             if (image != MIL.M_NULL)
             {
                 ImageSize imageSize = MilEnvironment.GetImageSize(image);
-                var patterns = _patternAgent.GetMainPatterns(_patternInfo).Concat(_patternAgent.GetSubPatterns(_patternInfo));
+                var patterns = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId()).Concat(_patternAgent.GetSubPatterns(_patternInfo));
                 var rois = patterns.Select((p, i) => (i, GetFindROIFromRunParam(imageSize, _patternAgent.GetRunParam(p) as LineFinderRunParam))).ToList();
                 _cameraDisplay.AddFindMultiRoi(rois, out roi_num, true);
             }

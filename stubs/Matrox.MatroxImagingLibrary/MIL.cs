@@ -237,7 +237,7 @@ namespace Matrox.MatroxImagingLibrary
             for (int i = 0; i < b.Pixels; i++) b.Set(i, (int)value);
         }
 
-        /// <summary>Reads the raw pixels (see ImageBuffer.Data for the layout).</summary>
+        /// <summary>Reads the raw pixels: band after band, row after row; 2 bytes (low first) per pixel above 8 bits.</summary>
         public static void MbufGet(MIL_ID bufferId, byte[] userArray)
         {
             var b = Find<ImageBuffer>(bufferId);
@@ -331,15 +331,6 @@ namespace Matrox.MatroxImagingLibrary
                 bitmap.UnlockBits(data);
                 bufferId = Register(b);
             }
-        }
-
-        /// <summary>Fills an existing buffer from an image file.</summary>
-        public static void MbufLoad(string fileName, MIL_ID bufferId)
-        {
-            MIL_ID loaded = M_NULL;
-            MbufRestore(fileName, Find<ImageBuffer>(bufferId)?.SystemId ?? 0, ref loaded);
-            MbufCopy(loaded, bufferId);
-            MbufFree(loaded);
         }
 
         static ImageFormat FormatOf(string fileName)

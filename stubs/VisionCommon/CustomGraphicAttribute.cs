@@ -1,17 +1,19 @@
-// Stand-in for the framework's graphic attribute codes (Actions), the same MIL codes the display code writes as literals.
+// Stand-in for the framework's graphic attribute codes (Actions): the MIL controls of a graphic's centre, radii and size.
+using Matrox.MatroxImagingLibrary;
+
 namespace Actions
 {
     public enum CustomGraphicAttribute
     {
-        /// <summary>Position of a graphic (13312/17408, as CircleSettingViewModel reads its arc).</summary>
-        OriginX = 13312,
-        OriginY = 17408,
+        /// <summary>Centre of a graphic (CrossSettingViewModel moves its rectangles by it).</summary>
+        OriginX = (int)MIL.M_POSITION_X,
+        OriginY = (int)MIL.M_POSITION_Y,
         /// <summary>Arc radii (1210/1211, as CircleSettingViewModel sets them).</summary>
         RadiusX = 1210,
         RadiusY = 1211,
-        /// <summary>Rectangle size (1212/1213, as WidthHeightSettingViewModel sets it).</summary>
-        DimensionX = 1212,
-        DimensionY = 1213,
+        /// <summary>Rectangle width and height.</summary>
+        DimensionX = (int)MIL.M_SIZE_X,
+        DimensionY = (int)MIL.M_SIZE_Y,
         /// <summary>The ring guide is one arc with the inner and outer radius as its two radii.</summary>
         RadiusA = RadiusX,
         RadiusB = RadiusY,

@@ -22,12 +22,11 @@ namespace MilCommon
         }
 
         /// <summary>
-        /// True once the MIL application is allocated. The stand-in library carries no licence keys, so
-        /// nothing more can be checked.
+        /// The licence check. The stand-in library holds no licence, so it always refuses.
         /// </summary>
         public bool HasValidLicense()
         {
-            return _applicationId != MIL.M_NULL;
+            return false;
         }
 
         /// <summary>The MIL system of a board (type and slot), allocated on first use.</summary>
