@@ -19,11 +19,11 @@ namespace VisionCommon
         private MIL_ID _imageBuffer = MIL.M_NULL;
         private CancellationTokenSource _liveCts;
 
-        public CameraBase Camera { get; }
+        private readonly CameraBase _camera;
 
         public CameraAgentBase(CameraBase camera)
         {
-            Camera = camera;
+            _camera = camera;
             _logger = new Logger($"CameraAgent[{camera.Config.Name}]");
         }
 
@@ -108,13 +108,13 @@ namespace VisionCommon
 
         private MIL_ID GrabInto(MIL_ID image)
         {
-            var size = Camera.GetImageSize();
+            var size = _camera.GetImageSize();
             if (image == MIL.M_NULL || !SameSize(MilEnvironment.GetImageSize(image), size))
             {
                 MilEnvironment.FreeImage(image);
-                image = MilEnvironment.GetCompatibleImageBuffer(size, Camera.Config.CamConnConfig.BoardType, Camera.Config.CamConnConfig.BoardSlotPos);
+                image = MilEnvironment.GetCompatibleImageBuffer(size, _camera.Config.CamConnConfig.BoardType, _camera.Config.CamConnConfig.BoardSlotPos);
             }
-            Camera.Grab(image);
+            _camera.Grab(image);
             return image;
         }
 
@@ -125,7 +125,7 @@ namespace VisionCommon
 
         private void PublishLiveState(bool isLive)
         {
-            VisionEnv.AuroraEnv.EventPublisher.Publish(new EventMessage(Camera.Config.Name, VisionEventId.CAMERA_LIVE_CHANGED, isLive));
+            VisionEnv.AuroraEnv.EventPublisher.Publish(new EventMessage(_camera.Config.Name, VisionEventId.CAMERA_LIVE_CHANGED, isLive));
         }
     }
 }

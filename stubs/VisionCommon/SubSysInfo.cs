@@ -19,10 +19,5 @@ namespace VisionCommon
         {
             return (SubSysName ?? "").GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return SubSysName;
-        }
     }
 }

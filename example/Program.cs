@@ -1,0 +1,47 @@
+// The host's part: points the framework at the shipped recipe folder (one FOV, one camera), shows
+// that FOV's CameraView and its pattern list with buttons on the list's commands.
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using MilUI;
+using VisionCommon;
+using VisionSequence.Pattern;
+
+namespace MilUI.Example
+{
+    public static class Program
+    {
+        [STAThread]
+        public static void Main()
+        {
+            VisionSettingManager.VisionSetting.RootDirPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "recipe");
+            VisionEnv.AuroraEnv.SequenceEntry[VisionKeys.ManualFindSeqKey] = new ManualFindSeq();
+
+            var app = new Application();
+            FovInfo fovInfo = VisionRecipeManager.GetFovInfo(new FovInfo("Main", 0, null));
+            var cameraView = new CameraView(fovInfo, eDisplayType.Graphics);
+            var patternList = new FovPatternListViewModel(fovInfo, cameraView);
+
+            var list = new ListBox { ItemsSource = patternList.Patterns, DataContext = patternList };
+            list.SetBinding(ListBox.SelectedIndexProperty, nameof(patternList.SelectedPatternIndex));
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal };
+            buttons.Children.Add(new Button { Content = "Register", Command = patternList.CMD_Register });
+            buttons.Children.Add(new Button { Content = "Settings", Command = patternList.CMD_Setting });
+            buttons.Children.Add(new Button { Content = "Grab & Find", Command = patternList.CMD_GrabFind });
+            buttons.Children.Add(new Button { Content = "Find", Command = patternList.CMD_Find });
+
+            var side = new DockPanel { Width = 260 };
+            DockPanel.SetDock(buttons, Dock.Top);
+            side.Children.Add(buttons);
+            side.Children.Add(list);
+            var root = new DockPanel();
+            DockPanel.SetDock(side, Dock.Right);
+            root.Children.Add(side);
+            root.Children.Add(cameraView);
+
+            var window = new Window { Title = "MilUI example", Width = 1200, Height = 800, Content = root };
+            app.Run(window);
+        }
+    }
+}

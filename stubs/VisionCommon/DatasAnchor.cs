@@ -1,6 +1,0 @@
-namespace VisionCommon.Datas
-{
-    public class DatasAnchor
-    {
-    }
-}

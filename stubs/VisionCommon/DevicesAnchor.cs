@@ -1,6 +1,0 @@
-namespace VisionCommon.Devices
-{
-    public class DevicesAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace VisionCommon.Directors
-{
-    public class DirectorsAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace VisionCommon.Events
-{
-    public class EventsAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace VisionCommon.Helpers
-{
-    public class HelpersAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace VisionCommon.Input
-{
-    public class InputAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace VisionCommon.Inspections
-{
-    public class InspectionsAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace VisionCommon.Pattern.LightParam
-{
-    public class LightParamAnchor
-    {
-    }
-}

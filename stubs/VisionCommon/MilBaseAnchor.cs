@@ -1,6 +1,0 @@
-namespace MilBase
-{
-    public class MilBaseAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace MilDevice
-{
-    public class MilDeviceAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace MilDisplay
-{
-    public class MilDisplayAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace MilEnv
-{
-    public class MilEnvAnchor
-    {
-    }
-}

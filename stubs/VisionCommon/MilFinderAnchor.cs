@@ -1,6 +1,0 @@
-namespace MilFinder
-{
-    public class MilFinderAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace MilPrim
-{
-    public class MilPrimAnchor
-    {
-    }
-}

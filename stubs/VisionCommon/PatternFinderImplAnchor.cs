@@ -1,6 +1,0 @@
-namespace VisionCommon.PatternFinderImpl
-{
-    public class PatternFinderImplAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace VisionSequence.Pattern
-{
-    public class SequencePatternAnchor
-    {
-    }
-}

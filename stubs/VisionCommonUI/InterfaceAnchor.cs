@@ -1,6 +1,0 @@
-namespace VisionCommonUI.Setting.PatternSetting.Interface
-{
-    public class InterfaceAnchor
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace MilDeviceUI
-{
-    public class MilDeviceUIAnchor
-    {
-    }
-}

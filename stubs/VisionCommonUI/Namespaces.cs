@@ -1,0 +1,4 @@
+// Namespaces of the stood-in libraries that src files import without using a type from them;
+// each holds one internal marker so that those using lines compile.
+namespace VisionCommonUI.Setting.PatternSetting.Interface { internal static class NamespaceMarker { } }
+namespace MilDeviceUI { internal static class NamespaceMarker { } }
