@@ -19,6 +19,9 @@ namespace MilUI.Example
             VisionEnv.AuroraEnv.SequenceEntry[VisionKeys.ManualFindSeqKey] = new ManualFindSeq();
 
             var app = new Application();
+            // The host's styles that the settings windows look up for their sub-pattern tabs.
+            app.Resources["styleSubPatternTabControl"] = new Style(typeof(TabControl));
+            app.Resources["styleSubMenuRootTabItem"] = new Style(typeof(TabItem));
             FovInfo fovInfo = VisionRecipeManager.GetFovInfo(new FovInfo("Main", 0, null));
             var cameraView = new CameraView(fovInfo, eDisplayType.Graphics);
             var patternList = new FovPatternListViewModel(fovInfo, cameraView);
