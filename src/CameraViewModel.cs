@@ -14,6 +14,7 @@ using System.Windows.Input;
 using VisionCommon;
 using VisionCommon.Devices;
 using VisionCommonUI;
+using VisionSequence.Pattern;
 
 namespace MilUI
 {
@@ -206,8 +207,19 @@ namespace MilUI
             });
         }
 
+        /// <summary>
+        /// Grabs and searches the FOV's mark, its first pattern, through the FOV's manual grab &amp;
+        /// find sequence. Nothing runs without a registered mark or while the sequence is busy.
+        /// </summary>
         public void DoFindMark(object o)
         {
+            PatternInfo markInfo = FovPatternAgentManager.GetAgent(_FovInfo.ToSubSysInfo())
+                .GetPatternInfo(new FovPatternIndex(_FovInfo, _FovRecipe.FovName, 0, 0));
+            ISequence seq = ManualGrabFindSeqManager.GetSeq(_FovInfo);
+            if (markInfo != null && seq != null && seq.RunState == SequenceRunState.Init)
+            {
+                seq.Start(new GrabFindProcSeqParams(_FovInfo, markInfo, _DisplayType, eSeqMode.Normal));
+            }
         }
 
         /// <summary>

@@ -16,42 +16,39 @@ namespace VisionCommonUI
         /// </summary>
         public static void ShowLightSettingWindow(FovInfo fovInfo, PatternInfo patternInfo)
         {
-            _window?.Close();
+            ShowLevels(ref _window, "Pattern Light", patternInfo.LightInfo,
+                $"FOV: {fovInfo}", $"Pattern: {patternInfo.GetPatternIndex()} {patternInfo.Description}");
+        }
+
+        /// <summary>Replaces the window in <paramref name="window"/> with one listing the headers and the levels.</summary>
+        internal static void ShowLevels(ref Window window, string title, LightInfo lightInfo, params string[] headers)
+        {
+            if (window?.IsLoaded == true)
+            {
+                window.Close();
+            }
 
             var panel = new StackPanel { Margin = new Thickness(10) };
-            panel.Children.Add(new TextBlock { Text = $"FOV: {fovInfo}" });
-            panel.Children.Add(new TextBlock { Text = $"Pattern: {patternInfo.GetPatternIndex()} {patternInfo.Description}" });
-            var levels = patternInfo.LightInfo?.Levels;
-            if (levels == null || levels.Count == 0)
+            var levels = lightInfo?.Levels;
+            var lines = levels == null || levels.Count == 0
+                ? new[] { "No light channel set." }
+                : levels.Select((level, channel) => $"Channel {channel + 1}: {level}");
+            foreach (var line in headers.Concat(lines))
             {
-                panel.Children.Add(new TextBlock { Text = "No light channel set." });
-            }
-            else
-            {
-                foreach (var line in levels.Select((level, channel) => $"Channel {channel + 1}: {level}"))
-                {
-                    panel.Children.Add(new TextBlock { Text = line });
-                }
+                panel.Children.Add(new TextBlock { Text = line });
             }
 
-            var window = new Window
+            var shown = new Window
             {
-                Title = "Pattern Light",
+                Title = title,
                 Content = panel,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 Owner = Application.Current?.MainWindow,
                 Left = WindowUtil.GetLeftWithRatioOnMainWindow(0.7),
                 Top = WindowUtil.GetTopWithRatioOnMainWindow(0.3),
             };
-            window.Closed += (s, e) =>
-            {
-                if (_window == window)
-                {
-                    _window = null;
-                }
-            };
-            _window = window;
-            window.Show();
+            shown.Show();
+            window = shown;
         }
     }
 }
