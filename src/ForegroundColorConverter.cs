@@ -18,12 +18,11 @@ namespace MilUI
         }
 
         /// <summary>
-        /// Returns the parameter as the new value whatever the state, so unchecking a button also
-        /// writes its colour.
+        /// Returns the parameter as the new value when the button is checked; unchecking writes nothing.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return parameter;
+            return (bool)value ? parameter : Binding.DoNothing;
         }
 
         #endregion

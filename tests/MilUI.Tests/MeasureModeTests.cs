@@ -138,10 +138,10 @@ namespace MilUI.Tests
         }
 
         [Theory]
-        [InlineData("circle", 2)]
-        [InlineData("ruler", 2)]
-        [InlineData("position", 1)]
-        public void Clear_RemovesOwnGraphicsAndPreview_ButNotOthers(string name, int pressesPerMeasure)
+        [InlineData("circle")]
+        [InlineData("ruler")]
+        [InlineData("position")]
+        public void Clear_RemovesOwnGraphicsAndPreview_ButNotOthers(string name)
         {
             var mode = Make(name);
             MIL.MgraDot(_bench.Context, _bench.List, 1, 1);
