@@ -18,7 +18,7 @@ namespace MilUI.Example
             VisionSettingManager.VisionSetting.RootDirPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "recipe");
             VisionEnv.AuroraEnv.SequenceEntry[VisionKeys.ManualFindSeqKey] = new ManualFindSeq();
 
-            var app = new Application();
+            var app = new Application { ShutdownMode = ShutdownMode.OnMainWindowClose };
             // The host's styles that the settings windows look up for their sub-pattern tabs.
             app.Resources["styleSubPatternTabControl"] = new Style(typeof(TabControl));
             app.Resources["styleSubMenuRootTabItem"] = new Style(typeof(TabItem));

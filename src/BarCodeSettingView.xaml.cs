@@ -14,6 +14,7 @@ namespace MilUI
         public BarCodeSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as BarCodeSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
 
     }

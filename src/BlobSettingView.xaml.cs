@@ -14,6 +14,7 @@ namespace MilUI
         public BlobSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as BlobSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 }

@@ -13,6 +13,7 @@ namespace MilUI
         public BrightnessSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as BrightnessSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 }

@@ -11,6 +11,7 @@ namespace MilUI
         public CaliperSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as CaliperSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             // Subscribed in the constructor and removed only in Dispose, so the slider keeps a
             // reference to this view until Dispose is called.
             SetEventHandler();

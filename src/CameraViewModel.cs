@@ -218,6 +218,7 @@ namespace MilUI
             ISequence seq = ManualGrabFindSeqManager.GetSeq(_FovInfo);
             if (markInfo != null && seq != null && seq.RunState == SequenceRunState.Init)
             {
+                GrabFindSeqUtil.Clear(_FovInfo.ToSubSysInfo());
                 seq.Start(new GrabFindProcSeqParams(_FovInfo, markInfo, _DisplayType, eSeqMode.Normal));
             }
         }

@@ -13,6 +13,7 @@ namespace MilUI
         public CircleSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as CircleSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             SetEventHandler();
         }
         #endregion

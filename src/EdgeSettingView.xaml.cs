@@ -14,6 +14,7 @@ namespace MilUI
         public EdgeSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as EdgeSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
         #endregion
     }

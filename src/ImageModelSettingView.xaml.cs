@@ -8,6 +8,7 @@ namespace MilUI
         public ImageModelSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as ImageModelSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             SetEventHandler();
         }
 

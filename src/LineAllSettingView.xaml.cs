@@ -13,6 +13,7 @@ namespace MilUI
         public LineAllSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as LineSettingAllViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             SetEventHandler();
         }
         #endregion

@@ -17,6 +17,7 @@ namespace MilUI
             // Builds the two line blocks declared in the XAML; the named fields stay null until
             // this runs.
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as LineIntersectionSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 

@@ -8,6 +8,7 @@ namespace MilUI
         public LineSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as LineSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             // Runs after InitializeComponent, which creates sliderRoiAngle.
             SetEventHandler();
         }

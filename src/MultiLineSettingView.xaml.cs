@@ -22,6 +22,7 @@ namespace MilUI
             _fovInfo = fovInfo;
 
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as MultiLineSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             CreateView();
         }
 

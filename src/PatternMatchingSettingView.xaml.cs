@@ -9,6 +9,7 @@ namespace MilUI
         {
             // Loads the XAML markup and names the root; without it the control stays empty.
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as PatternMatchingSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 }

@@ -197,6 +197,7 @@ namespace MilUI
             // Discards unsaved edits by cloning the pattern's parameters again, then redraws from
             // the snapshot.
             SetParam();
+            InitDefaultParam();
 
             MilEnvironment.CopyImage(_srcImage, _displayImage);
 

@@ -12,6 +12,7 @@ namespace MilUI
         public RingSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as RingSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             SetEventHandler();
         }
         private void SetEventHandler()

@@ -13,6 +13,7 @@ namespace MilUI
         public CrossSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as CrossSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             SetEventHandler();
         }
 

@@ -108,6 +108,12 @@ namespace VisionCommon
 
         private MIL_ID GrabInto(MIL_ID image)
         {
+            // The grab goes through MIL, so without its licence no frame is taken.
+            if (!MilEnvironment.Instance.HasValidLicense())
+            {
+                _logger.FuncE("No MIL licence: nothing grabbed.", nameof(GrabInto));
+                return image;
+            }
             var size = _camera.GetImageSize();
             if (image == MIL.M_NULL || !SameSize(MilEnvironment.GetImageSize(image), size))
             {

@@ -1,6 +1,7 @@
 // Stand-in for a camera device (VisionCommon): a grab fills a MIL buffer from the image file its config names, else with a grey ramp.
 using System;
 using System.IO;
+using Aurora.Api;
 using Aurora.Api.DataType;
 using Matrox.MatroxImagingLibrary;
 using MilCommon;
@@ -9,6 +10,7 @@ namespace VisionCommon
 {
     public class CameraBase
     {
+        private readonly Logger _logger = new Logger("CameraBase");
         private readonly ImageManager _imageManager = new ImageManager();
         private string _framePath;
         private DateTime _frameTime;
@@ -68,8 +70,17 @@ namespace VisionCommon
                 if (path != _framePath || time != _frameTime)
                 {
                     MilEnvironment.FreeImage(_frame);
-                    _frame = time == DateTime.MinValue ? MIL.M_NULL
-                        : (MIL_ID)_imageManager.LoadImage(path, Config.CamConnConfig.BoardType, Config.CamConnConfig.BoardSlotPos);
+                    try
+                    {
+                        _frame = time == DateTime.MinValue ? MIL.M_NULL
+                            : (MIL_ID)_imageManager.LoadImage(path, Config.CamConnConfig.BoardType, Config.CamConnConfig.BoardSlotPos);
+                    }
+                    catch (Exception ex)
+                    {
+                        // An unreadable file grabs the ramp, as no file does.
+                        _logger.FuncE(ex.Message, nameof(GetFileFrame));
+                        _frame = MIL.M_NULL;
+                    }
                     _framePath = path;
                     _frameTime = time;
                 }

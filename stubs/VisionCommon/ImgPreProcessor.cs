@@ -1,5 +1,6 @@
 // Stand-in for the framework's image pre-processor (MilPattern): filters, binarization and morphology on grey pixels.
 using System;
+using System.IO;
 using System.Linq;
 using Aurora.Api.DataType;
 using Matrox.MatroxImagingLibrary;
@@ -15,6 +16,7 @@ namespace MilPattern
         {
             byte[] pixels = GetPixels(srcImage, out int width, out int height);
             Process(pixels, width, height, param);
+            ApplyMaskingImage(pixels, width, height, param.CustomizeMaskParam, MilEnvironment.GetSystemOfBuffer(srcImage));
             MIL_ID dstImage = MilEnvironment.GetCompatibleGrayImageBuffer(new ImageSize { Width = width, Height = height, Channel = 1, BitDepth = 8 }, MilEnvironment.GetSystemOfBuffer(srcImage));
             MIL.MbufPut(dstImage, pixels);
             return dstImage;
@@ -124,6 +126,25 @@ namespace MilPattern
         }
 
         /// <summary>The first band of a buffer as 8-bit grey, row by row (deeper pixels keep their top 8 bits).</summary>
+        /// <summary>
+        /// Blackens the pixels where the chosen image of the MaskingImages folder is black; a missing
+        /// file or one of another size masks nothing.
+        /// </summary>
+        static void ApplyMaskingImage(byte[] pixels, int width, int height, PreProcessingParam.MaskingParam mask, MIL_ID systemId)
+        {
+            string path = Path.Combine(VisionSettingManager.VisionSetting.RootDirPath, "MaskingImages", mask.MaskingImageName);
+            if (!mask.Enabled || mask.MaskingImageName == "" || !File.Exists(path)) return;
+            MIL_ID maskImage = MIL.M_NULL;
+            MIL.MbufRestore(path, systemId, ref maskImage);
+            byte[] maskPixels = GetPixels(maskImage, out int maskWidth, out int maskHeight);
+            MilEnvironment.FreeImage(maskImage);
+            if (maskWidth != width || maskHeight != height) return;
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                if (maskPixels[i] == 0) pixels[i] = 0;
+            }
+        }
+
         internal static byte[] GetPixels(MIL_ID image, out int width, out int height)
         {
             ImageSize size = MilEnvironment.GetImageSize(image);

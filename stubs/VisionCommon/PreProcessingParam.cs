@@ -24,7 +24,7 @@ namespace MilPattern
                 FilParam = new FilteringParam { Enabled = FilParam.Enabled, Types = new List<eFilteringType>(FilParam.Types), RepeatCounts = new List<int>(FilParam.RepeatCounts) },
                 BinParam = new BinarizationParam { Enabled = BinParam.Enabled, ThresholdLow = BinParam.ThresholdLow, ThresholdHigh = BinParam.ThresholdHigh, Foreground = BinParam.Foreground },
                 MorphParam = new MorphologyParam { Enabled = MorphParam.Enabled, Types = new List<eMorphologyType>(MorphParam.Types), RepeatCounts = new List<int>(MorphParam.RepeatCounts) },
-                CustomizeMaskParam = new MaskingParam { MaskingImageName = CustomizeMaskParam.MaskingImageName },
+                CustomizeMaskParam = new MaskingParam { Enabled = CustomizeMaskParam.Enabled, MaskingImageName = CustomizeMaskParam.MaskingImageName },
             };
         }
 
@@ -55,6 +55,7 @@ namespace MilPattern
         /// <summary>A masking image picked from the MaskingImages folder, by file name.</summary>
         public class MaskingParam
         {
+            public bool Enabled { get; set; }
             public string MaskingImageName { get; set; } = string.Empty;
         }
     }
