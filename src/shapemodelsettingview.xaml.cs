@@ -14,6 +14,7 @@ namespace MilUI
         public ShapeModelSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as ShapeModelSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
         }
     }
 }

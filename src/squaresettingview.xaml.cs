@@ -13,6 +13,7 @@ namespace MilUI
         public SquareSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as SquareSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             SetEventHandler();
         }
 

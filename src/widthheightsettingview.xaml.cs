@@ -13,6 +13,7 @@ namespace MilUI
         public WidthHeightSettingView()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => (DataContext as WidthHeightSettingViewModel)?.CMD_VisibleChanged.Execute(e.NewValue);
             SetEventHandler();
         }
 
