@@ -204,9 +204,9 @@ namespace MilPattern
 
         #region Find
         /// <summary>
-        /// Found at the ROI's centre, scored by the mean grey level of the (pre-processed) ROI,
-        /// when a pattern that trains is trained and the ROI lies inside the image. An empty ROI
-        /// means the whole image.
+        /// Searches the pixels of the (pre-processed) find ROI for what the pattern type looks for
+        /// (see ImageFinder): found where it is, NotFound when it is not there, when a pattern that
+        /// trains is trained and the ROI lies inside the image. An empty ROI means the whole image.
         /// </summary>
         public PatternResult Find(MIL_ID image, ROI findRoi)
         {
@@ -222,16 +222,45 @@ namespace MilPattern
             {
                 return result;
             }
-            byte[] area = Crop(pixels, width, roi, out int areaWidth, out int areaHeight);
+            ROI box = ImageFinder.GetBounds(roi, width, height);
+            byte[] area = Crop(pixels, width, box, out int areaWidth, out int areaHeight);
             ImgPreProcessor.Process(area, areaWidth, areaHeight, Info.PreProcParam);
-            result.Status = eFoundStatus.OK;
-            result.Results.Add(new BaseResult
+            BaseResult found = Find(new ImageFinder(area, areaWidth, areaHeight, box), roi);
+            if (found != null)
             {
-                ImagePosition = new ImagePoint(roi.CenterX, roi.CenterY),
-                Angle = roi.Angle.Clone() as Angle,
-                Score = area.Length == 0 ? 0 : area.Average(p => p) * 100.0 / 255.0,
-            });
+                result.Status = eFoundStatus.OK;
+                result.Results.Add(found);
+            }
             return result;
+        }
+
+        BaseResult Find(ImageFinder finder, ROI roi)
+        {
+            switch (Info.PatternType)
+            {
+                case ePatternType.Line:
+                case ePatternType.MultiLine:
+                case ePatternType.Edge:
+                    return finder.FindStep(roi);
+                case ePatternType.Caliper:
+                    return finder.FindCaliper(roi);
+                case ePatternType.Blob:
+                    return finder.FindBlob();
+                case ePatternType.Barcode:
+                    return finder.FindCode();
+                case ePatternType.Brightness:
+                    return finder.MeanGrey(roi);
+            }
+            if (_trainParam is ImageTrainParam imageParam)
+            {
+                return finder.FindModel(_model, _mask, _modelWidth, _modelHeight, imageParam.TrainOriginInModel, false);
+            }
+            if (_trainParam is ShapeModelFinderTrainParam shapeParam)
+            {
+                byte[] shape = ImageFinder.DrawShape(shapeParam, out int shapeWidth, out int shapeHeight, out Cross origin);
+                return finder.FindModel(shape, null, shapeWidth, shapeHeight, origin, true);
+            }
+            return null;
         }
 
         static bool IsInside(ROI roi, int width, int height)

@@ -255,8 +255,9 @@ namespace VisionCommon
 
         /// <summary>
         /// Searches the image with the kept run parameters; findParam may be a ROI that replaces
-        /// the find ROI (anything else is ignored). A block pattern is found where both of its line
-        /// patterns are, at their midpoint. Inactive or unknown patterns are not found.
+        /// the find ROI (anything else is ignored). A block pattern is found when both of its line
+        /// patterns are: a line intersection where the two lines cross (not for parallel lines), a
+        /// line width at their midpoint. Inactive or unknown patterns are not found.
         /// </summary>
         public PatternResult Find(PatternInfo patternInfo, MIL_ID imageId, object findParam = null)
         {
@@ -290,10 +291,17 @@ namespace VisionCommon
                 }
                 lineResults.Add(lineResult.Results[0]);
             }
+            ImagePoint position = pattern.Info.PatternType == ePatternType.LineIntersection
+                ? ImageFinder.Intersect(lineResults[0], lineResults[1])
+                : new ImagePoint(lineResults.Average(r => r.ImagePosition.X), lineResults.Average(r => r.ImagePosition.Y));
+            if (position == null)
+            {
+                return result;
+            }
             result.Status = eFoundStatus.OK;
             result.Results.Add(new BaseResult
             {
-                ImagePosition = new ImagePoint(lineResults.Average(r => r.ImagePosition.X), lineResults.Average(r => r.ImagePosition.Y)),
+                ImagePosition = position,
                 Angle = Angle.CreateWithDegree(lineResults.Average(r => r.Angle.Degree)),
                 Score = lineResults.Average(r => r.Score),
             });
