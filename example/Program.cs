@@ -44,6 +44,12 @@ namespace MilUI.Example
             root.Children.Add(cameraView);
 
             var window = new Window { Title = "MilUI example", Width = 1200, Height = 800, Content = root };
+            // Answers the fit button's "Show Camera Window" with a window holding a new CameraView.
+            VisionEnv.AuroraEnv.EventObservable.AsObservable(VisionEventId.SHOW_FOV_CAMERA_VIEW_WINDOW).Subscribe(msg =>
+            {
+                var param = (FovCameraViewWindowParam)msg.Param;
+                new Window { Title = "Camera Window", Width = 800, Height = 600, Content = new CameraView(param.fovInfo, param.displayType) }.Show();
+            });
             app.Run(window);
         }
     }

@@ -829,13 +829,13 @@ namespace MilUI
         }
         public int AddFindMultiRoi(List<(int, ROI)> findRois, out Dictionary<int, MIL_INT> roi_num, bool isRotatable = false, eColor color = eColor.FindRoi)
         {
-            // Calling this again replaces the previous multi-ROI set. Its labels and hooks are
-            // dropped before the new rectangles are drawn.
+            // Calling this again replaces the previous multi-ROI set. Its rectangles are deleted by
+            // their labels and its selection hook dropped before the labels are cleared.
             if (_multiGraphicLabels.Count > 0)
             {
-                _multiGraphicLabels.Clear();
-
                 RemoveMultiRoiChangedEvent();
+
+                _multiGraphicLabels.Clear();
             }
             
             SetMultiRoiChangedEvent();

@@ -10,7 +10,7 @@ namespace MilUI
     {
         public LineSettingPatternBlockView()
         {
-            // Loads the XAML, which declares only an empty grid for this block.
+            // Loads the XAML: the line's LineSettingView, which takes this view's DataContext.
             InitializeComponent();
         }
 
