@@ -53,6 +53,7 @@ namespace MilUI
         eDisplayType _DisplayType;
 
         IDisposable _EventDisposable;
+        IDisposable _EventOffDisposable;
 
         eDisplayMode _curDisplayMode = eDisplayMode.None;
 
@@ -150,7 +151,7 @@ namespace MilUI
                 .Where(x => (x.Param as DisplayModeParam).DisplayType == _DisplayType)
                 .Subscribe(msg => OnDisplayMode(msg));
 
-            _EventDisposable = VisionEnv.AuroraEnv.EventObservable
+            _EventOffDisposable = VisionEnv.AuroraEnv.EventObservable
                 .AsObservable("DiplayModeEvent_Off")
                 .Where(x => x.From == _FovRecipe.FovName)
                 .Where(x => (x.Param as DisplayModeParam).DisplayType == _DisplayType)
@@ -669,7 +670,7 @@ namespace MilUI
         {
             if (ROI.IsNullOrEmpty(roi) == false)
             {
-                DisplayDrawer.AddRoi(GraphicContext, StaticGraphicList, ColorConverter.ConvertColor(color), _patternResultGraphics, roi, false);
+                DisplayDrawer.AddRoi(GraphicContext, StaticGraphicList, ColorConverter.ConvertColor(color), _patternResultGraphics, roi, isRotatable);
             }
         }
 
@@ -829,9 +830,10 @@ namespace MilUI
         }
         public int AddFindMultiRoi(List<(int, ROI)> findRois, out Dictionary<int, MIL_INT> roi_num, bool isRotatable = false, eColor color = eColor.FindRoi)
         {
-            // Calling this again replaces the previous multi-ROI set. Its rectangles are deleted by
-            // their labels and its selection hook dropped before the labels are cleared.
-            if (_multiGraphicLabels.Count > 0)
+            // Calling this again replaces the previous multi-ROI set, even an empty one. Its
+            // rectangles are deleted by their labels and its hooks dropped before the labels are
+            // cleared.
+            if (_multiGraphicLabelsHandle.IsAllocated)
             {
                 RemoveMultiRoiChangedEvent();
 
@@ -1232,12 +1234,12 @@ namespace MilUI
             _multiGraphicLabelsHandle = GCHandle.Alloc(_multiGraphicLabels);
 
             GraphicSelectionCallbackDelegate = OnGraphicSelectionCallback;
-            _OnFindRoiChangedFuncPtr = OnFindRoiChanged;
+            _OnMultiRoiChangedFuncPtr = OnFindRoiChanged;
 
             // Both multi-ROI hooks share the same handle as user data. RemoveMultiRoiChangedEvent
             // frees that one handle.
             MIL.MgraHookFunction(StaticGraphicList, 1526, GraphicSelectionCallbackDelegate, GCHandle.ToIntPtr(_multiGraphicLabelsHandle));
-            MIL.MgraHookFunction(StaticGraphicList, 1528, _OnFindRoiChangedFuncPtr, GCHandle.ToIntPtr(_multiGraphicLabelsHandle));
+            MIL.MgraHookFunction(StaticGraphicList, 1528, _OnMultiRoiChangedFuncPtr, GCHandle.ToIntPtr(_multiGraphicLabelsHandle));
         }
 
         private void SetRoiChangedEvent(eGraRoiType graRoiType)
@@ -1281,6 +1283,7 @@ namespace MilUI
 
         MIL_GRA_HOOK_FUNCTION_PTR _OnTrainRoiChangedFuncPtr;
         MIL_GRA_HOOK_FUNCTION_PTR _OnFindRoiChangedFuncPtr;
+        MIL_GRA_HOOK_FUNCTION_PTR _OnMultiRoiChangedFuncPtr;
 
         GCHandle _multiGraphicLabelsHandle;
 
@@ -1317,14 +1320,16 @@ namespace MilUI
             if (_multiGraphicLabelsHandle.IsAllocated)
             {
                 MIL.MgraHookFunction(StaticGraphicList, 1526 + MIL.M_UNHOOK, GraphicSelectionCallbackDelegate, GCHandle.ToIntPtr(_multiGraphicLabelsHandle));
+                MIL.MgraHookFunction(StaticGraphicList, 1528 + MIL.M_UNHOOK, _OnMultiRoiChangedFuncPtr, GCHandle.ToIntPtr(_multiGraphicLabelsHandle));
 
                 GraphicSelectionCallbackDelegate = null;
+                _OnMultiRoiChangedFuncPtr = null;
 
                 _multiGraphicLabelsHandle.Free();
             }
 
             // The multi-ROI graphics are removed even when no hook was registered.
-            _findGraphics.Clear(_multiGraphicLabels);
+            _findGraphics?.Clear(_multiGraphicLabels);
         }
 
         private MIL_INT OnTrainRoiChanged(MIL_INT HookType, MIL_ID EventId, IntPtr UserDataPtr)
@@ -1470,6 +1475,8 @@ namespace MilUI
         {
             _EventDisposable?.Dispose();
             _EventDisposable = null;
+            _EventOffDisposable?.Dispose();
+            _EventOffDisposable = null;
         }
 
         private void FreeGraphics()

@@ -136,12 +136,13 @@ namespace MilUI
             MenuShowCamWindow = menuShowCamWindow; // refresh 되었으니까 다시 받아주기
 
             // The FOV is looked up again from the current recipe. If the recipe no longer holds
-            // it, the view keeps its old camera and data context.
-            _FovInfo = VisionRecipeManager.GetFovInfo(_FovInfo); 
-            if (_FovInfo == null)
+            // it, the view keeps its old FOV, camera and data context.
+            var fovInfo = VisionRecipeManager.GetFovInfo(_FovInfo); 
+            if (fovInfo == null)
             {
                 return; 
             }
+            _FovInfo = fovInfo;
 
             _FovRecipe = VisionRecipeManager.GetFovRecipe(_FovInfo); 
             // A new view model is created on every recipe update, even when the camera stays the
@@ -234,8 +235,10 @@ namespace MilUI
         }
         private void SetDataContext()
         {
-            // Runs on the UI thread because Init can be called from the recipe event thread.
+            // Runs on the UI thread because Init can be called from the recipe event thread. The
+            // previous view model is disposed before it is replaced.
             Application.Current.Dispatcher.Invoke(() => {
+                (this.DataContext as CameraViewModel)?.Dispose();
                 this.DataContext = new CameraViewModel(_FovInfo, _DisplayType, GetDisplay());
             });
         }
@@ -479,7 +482,14 @@ namespace MilUI
             // saves.
             await Task.Run(() =>
             {
-                MilEnvironment.SaveImage(dirFilePath, image);
+                try
+                {
+                    MilEnvironment.SaveImage(dirFilePath, image);
+                }
+                catch (Exception ex)
+                {
+                    _Logger.E(ex.Message, nameof(OnSaveImage));
+                }
             });
             
         }
@@ -588,17 +598,16 @@ namespace MilUI
 
         public void Dispose()
         {
-            // The manager entry is removed at once, on the calling thread. The UI teardown is
-            // queued to run later.
+            // The manager entry and the recipe subscription are removed at once, on the calling
+            // thread, so no recipe update runs Init again. The UI teardown is queued to run later.
             CameraViewManager.Instance.Remove(_DisplayType, _FovUiPos, _FovInfo);
+            RemoveObservable(); 
 
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                 milCameraDisplay?.Dispose();
                 milCameraDisplay = null;
                 (this.DataContext as CameraViewModel)?.Dispose(); 
                 this.DataContext = null;
-                // The recipe subscription stays active until the queued teardown runs.
-                RemoveObservable(); 
             }));
         }
     }

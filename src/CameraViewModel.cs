@@ -126,7 +126,7 @@ namespace MilUI
         }
         /// <summary>
         /// Replaces the grab buffer with a fresh clone of the camera agent's buffer. Failures are
-        /// only logged, so _GrabImage may be left pointing at a buffer that was already freed.
+        /// only logged; _GrabImage is then M_NULL, never a buffer that was already freed.
         /// </summary>
         private void InitGrabImageBuffer()
         {
@@ -136,6 +136,7 @@ namespace MilUI
                 // The old buffer is released before cloning; on the first call _GrabImage is still
                 // M_NULL.
                 MilEnvironment.FreeImage(_GrabImage);
+                _GrabImage = MIL.M_NULL;
                 _GrabImage = (MIL_ID)_CameraAgent.CloneImageBuffer();
             }
             catch (Exception ex)
@@ -189,22 +190,36 @@ namespace MilUI
 
         /// <summary>
         /// async void so the command can be fired and forgotten while live start runs off the UI
-        /// thread; exceptions from it are not observed here.
+        /// thread; an exception from it is logged here.
         /// </summary>
         public async void DoStartLive(object o)
         {
-            await Task.Run(() =>
+            try
             {
-                _CameraAgent.StartLive(_MilCameraDisplay);
-            });
+                await Task.Run(() =>
+                {
+                    _CameraAgent.StartLive(_MilCameraDisplay);
+                });
+            }
+            catch (Exception ex)
+            {
+                _Logger.FuncE(ex.Message, nameof(DoStartLive));
+            }
         }
 
         public async void DoStopLive(object o)
         {
-            await Task.Run(() =>
+            try
             {
-                _CameraAgent.StopLive();
-            });
+                await Task.Run(() =>
+                {
+                    _CameraAgent.StopLive();
+                });
+            }
+            catch (Exception ex)
+            {
+                _Logger.FuncE(ex.Message, nameof(DoStopLive));
+            }
         }
 
         /// <summary>
@@ -313,11 +328,13 @@ namespace MilUI
         }
 
         /// <summary>
-        /// Only the event subscription is released; the grab buffer is not freed here.
+        /// Releases the event subscription and frees the grab buffer.
         /// </summary>
         public void Dispose()
         {
             RemoveObservable();
+            MilEnvironment.FreeImage(_GrabImage);
+            _GrabImage = MIL.M_NULL;
         }
         private void RemoveObservable()
         {

@@ -90,16 +90,27 @@ namespace MilUI
         }
 
         /// <summary>
-        /// The flag is cleared only after RelMove returns; if RelMove throws, _isMoving stays true
-        /// and later clicks report "Motor is Moving".
+        /// The flag is cleared when RelMove returns or throws; a failed move is shown as an error
+        /// toast, so the next click can move again.
         /// </summary>
         private async void RelMove(DoublePoint moveOffset)
         {
             await Task.Run(() =>
             {
-                EquipAdapter.Instance.TeachingMotionManager.RelMove(_fovInfo,
-                    new Position { X = moveOffset.X, Y = moveOffset.Y });
-                SetIsMoving(false);
+                try
+                {
+                    EquipAdapter.Instance.TeachingMotionManager.RelMove(_fovInfo,
+                        new Position { X = moveOffset.X, Y = moveOffset.Y });
+                }
+                catch (System.Exception ex)
+                {
+                    _logger.FuncE(ex.Message, nameof(RelMove));
+                    MessageUtil.ShowErrorToast(ex.Message);
+                }
+                finally
+                {
+                    SetIsMoving(false);
+                }
             });
         }
 
