@@ -228,10 +228,17 @@ namespace MilUI
         {
             // The edited parameters are handed to the agent before Save, so the save includes the
             // current values and not those loaded at open.
-            _patternAgent.SetRunParam(_patternInfo, RunParam);
-            _patternAgent.Save(_patternInfo);
-            // Shown only if both calls return; an exception from either skips the message.
-            MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
+            int setRet = _patternAgent.SetRunParam(_patternInfo, RunParam);
+            int saveRet = _patternAgent.Save(_patternInfo);
+            // Save completed is shown only when both calls succeed; otherwise an error is shown.
+            if (setRet == ErrorCodes.FUNC_OK && saveRet == ErrorCodes.FUNC_OK)
+            {
+                MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
+            }
+            else
+            {
+                MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
+            }
         }
         /// <summary>
         /// Window창을 닫음
@@ -252,7 +259,10 @@ namespace MilUI
         {
             // Only find shapes are removed here; measure shapes drawn by FindPattern stay until
             // the next search clears them.
-            this._cameraDisplay.ClearFindGraphics(eGraphicToClear.ShapeOnly);
+            if (_cameraDisplay != null)
+            {
+                this._cameraDisplay.ClearFindGraphics(eGraphicToClear.ShapeOnly);
+            }
         }
         /// <summary>
         /// Window창을 닫음

@@ -88,6 +88,7 @@ namespace MilUI
         public IEnumerable<int> FixturePatterns { get => _fixturePatterns; set => SetProperty(ref _fixturePatterns, value); }
 
         Window _childWindow = null;
+        IDisposable _eventDisposable;
 
         public LineSettingAllViewModel(PatternAgentBase patternAgent, PatternInfo patternInfo, CameraDisplay milcameraDisplay, FovInfo fovInfo)
         {
@@ -117,8 +118,8 @@ namespace MilUI
             Update();
 
             // The PATTERN_EDITTING event carries, in Param, a position in the list of main
-            // patterns followed by sub-patterns.
-            VisionEnv.AuroraEnv.EventObservable.AsObservable(VisionEventId.PATTERN_EDITTING).Subscribe(subid => UpdateIdx(subid));
+            // patterns followed by sub-patterns. CloseWindow disposes the subscription.
+            _eventDisposable = VisionEnv.AuroraEnv.EventObservable.AsObservable(VisionEventId.PATTERN_EDITTING).Subscribe(subid => UpdateIdx(subid));
         }
 
         /// <summary>
@@ -195,8 +196,8 @@ namespace MilUI
 
         /// <summary>
         /// obj must be a boxed bool. Hiding closes the preprocessing window, clears find and
-        /// measure graphics and detaches the multi-ROI changed event. Showing clears only previous
-        /// find and measure results.
+        /// measure graphics and removes the multi-ROIs with their changed event. Showing clears
+        /// only previous find and measure results.
         /// </summary>
         private void VisibleChanged(object obj)
         {
@@ -208,6 +209,8 @@ namespace MilUI
 
                 _cameraDisplay.ClearMeasureGraphics();
                 _cameraDisplay.RemoveMultiRoiChangedEvent();
+                // The multi-ROI graphics are gone, so their labels are dropped with them.
+                roi_num = null;
             }
             else
             {
@@ -260,16 +263,25 @@ namespace MilUI
 
         private void Save(object obj)
         {
-            Save();
-            MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
+            if (Save())
+            {
+                MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
+            }
+            else
+            {
+                MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
+            }
         }
         /// <summary>
         /// Writes the ROIs currently on the display back into the run parameters of every main and
         /// sub-pattern, then saves each one. Entry i of roi_num, filled by AddFindMultiRoi in
-        /// SetFindROI, is read as the ROI of list entry i.
+        /// SetFindROI, is read as the ROI of list entry i; a pattern with no entry (none drawn yet)
+        /// keeps its stored ROI. Every pattern is saved even after a failure; true only when all
+        /// were set and saved.
         /// </summary>
-        public void Save()
+        public bool Save()
         {
+            bool saved = true;
             var mainPatternList = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId());
             var subPatternList = _patternAgent.GetSubPatterns(_patternInfo);
             List<PatternInfo> patternInfoList = new List<PatternInfo>();
@@ -280,15 +292,19 @@ namespace MilUI
             {
                 var runParam = _patternAgent.GetRunParam(patternInfoList[i]) as LineFinderRunParam;
 
-                runParam.FindROI = _cameraDisplay.GetFindRoi(roi_num[i]).Clone() as ROI;
+                if (roi_num != null && roi_num.TryGetValue(i, out MIL_INT roiLabel))
+                {
+                    runParam.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
+                }
 
-                _patternAgent.SetRunParam(patternInfoList[i], runParam);
+                saved &= _patternAgent.SetRunParam(patternInfoList[i], runParam) == eError_V.eNO_ERROR;
 
-                _patternAgent.Save(patternInfoList[i]);
+                saved &= _patternAgent.Save(patternInfoList[i]) == eError_V.eNO_ERROR;
             }
 
             // Redraws the ROIs from the saved parameters and refills roi_num.
             SetFindROI(null);
+            return saved;
         }
         /// <summary>
         /// obj is expected to be the window to close. Any other value leaves the window open.
@@ -326,6 +342,7 @@ namespace MilUI
             if (window != null)
             {
                 window.Close();
+                _eventDisposable?.Dispose();
             }
         }
 
@@ -380,12 +397,14 @@ namespace MilUI
         }
 
         /// <summary>
-        /// Filled by AddFindMultiRoi in SetFindROI and null before the first call.
+        /// Filled by AddFindMultiRoi in SetFindROI, keyed by position in its pattern list. Null
+        /// before the first call and after the view is hidden.
         /// </summary>
         Dictionary<int, MIL_INT> roi_num;
         /// <summary>
         /// Draws the ROI of the main pattern with this pattern's id, plus the ROIs of all
-        /// sub-patterns, each labelled with its sub id. Does nothing when the display has no image.
+        /// sub-patterns, each labelled with its sub id and numbered by its position, as Save and
+        /// UpdateIdx read it. Does nothing when the display has no image.
         /// </summary>
         private void SetFindROI(object obj)
         {
@@ -401,7 +420,10 @@ namespace MilUI
 
                 var subPatternList = _patternAgent.GetSubPatterns(_patternInfo);
                 List<PatternInfo> patternInfoList = new List<PatternInfo>();
-                patternInfoList.Add(mainPattern);
+                if (mainPattern != null)
+                {
+                    patternInfoList.Add(mainPattern);
+                }
                 patternInfoList.AddRange(subPatternList);
 
                 foreach (var item in patternInfoList)
@@ -410,7 +432,7 @@ namespace MilUI
                     var roi = GetFindROIFromRunParam(imageSize, runParam);
                     List<string> strs = new List<string>();
                     strs.Add($"{item.GetPatternSubId()}");
-                    rois.Add((item.GetPatternSubId(), roi));
+                    rois.Add((rois.Count, roi));
                     // The label sits 45 pixels right of and 45 pixels above the ROI's left-top
                     // corner.
                     _cameraDisplay.AddTextList(GraphicColors.SkyBlue, new ImagePoint(roi.LeftTop.X + 45, roi.LeftTop.Y - 45), strs);

@@ -240,11 +240,21 @@ namespace MilUI
 
         void Save(object obj)
         {
-            Save();
-            MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_SaveCompleted);
+            if (Save())
+            {
+                MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_SaveCompleted);
+            }
+            else
+            {
+                MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_SaveFailed);
+            }
         }
 
-        public void Save()
+        /// <summary>
+        /// True only when the agent took the run parameters and saved the pattern; the save runs
+        /// even when the parameters were refused.
+        /// </summary>
+        public bool Save()
         {
             // The ROI drawn on the display takes precedence over the stored one; it is cloned so
             // later edits on the display do not change the saved parameters.
@@ -252,8 +262,8 @@ namespace MilUI
             {
                 RunParam.FindROI = _cameraDisplay.GetFindRoi().Clone() as ROI;
             }
-            _patternAgent.SetRunParam(_patternInfo, RunParam);
-            _patternAgent.Save(_patternInfo);
+            bool isSet = _patternAgent.SetRunParam(_patternInfo, RunParam) == ErrorCodes.FUNC_OK;
+            return _patternAgent.Save(_patternInfo) == ErrorCodes.FUNC_OK && isSet;
         }
 
         void Cancel(object obj)

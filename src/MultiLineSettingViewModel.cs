@@ -190,13 +190,16 @@ namespace MilUI
 
         private void Save(object obj)
         {
-            Save();
-            MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_SaveCompleted);
+            if (Save())
+                MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_SaveCompleted);
+            else
+                MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_SaveFailed);
         }
 
-        public void Save()
+        public bool Save()
         {
             int ret;
+            bool saved = true;
             var mainPatterns = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId());
             var subPatterns = _patternAgent.GetSubPatterns(_patternInfo);
 
@@ -211,13 +214,17 @@ namespace MilUI
                 var rp = _patternAgent.GetRunParam(_target_patterns[i]) as LineFinderRunParam;
                 // The find region is read back from the display by position, so entry i of the
                 // combined main-then-sub list pairs with the i-th region handle; keep both lists
-                // in the same order.
-                rp.FindROI = _cameraDisplay.GetFindRoi(roi_num[i]).Clone() as ROI;
+                // in the same order. Before SetFindROI has drawn them, the stored region stays.
+                if (roi_num != null && roi_num.TryGetValue(i, out MIL_INT roiLabel))
+                    rp.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
                 ret = _patternAgent.SetRunParam(_target_patterns[i], rp);
-                // Return codes from SetRunParam and Save are overwritten each pass and not
-                // checked, so one failing pattern does not stop the rest.
+                saved &= ret == 0;
+                // One failing pattern does not stop the rest; the failure is returned once all
+                // have been saved.
                 ret = _patternAgent.Save(_target_patterns[i]);
+                saved &= ret == 0;
             }
+            return saved;
         }
 
         private void Cancel(object obj)
