@@ -146,8 +146,11 @@ namespace MilUI
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
             // 그 전에.. runparam이 update가 되어 있어야 함.
-            _patternAgent.SetRunParam(_patternInfo, RunParam);
-            _patternAgent.Save(_patternInfo);
+            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != (int)eErrorCode.OK || _patternAgent.Save(_patternInfo) != (int)eErrorCode.OK)
+            {
+                MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
+                return;
+            }
             MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
         }
         void Cancel(object obj)

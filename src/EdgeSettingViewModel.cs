@@ -187,8 +187,11 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            _patternAgent.SetRunParam(_patternInfo, RunParam);
-            _patternAgent.Save(_patternInfo);
+            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != 0 || _patternAgent.Save(_patternInfo) != 0)
+            {
+                MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
+                return;
+            }
             MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
         }
         private void Cancel(object obj)

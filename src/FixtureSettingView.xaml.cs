@@ -66,9 +66,9 @@ namespace MilUI
         public FixtureSettingView()
         {
             InitializeComponent();
-            // The control is its own DataContext, so its XAML binds to these properties. Bindings
-            // on it from a parent resolve against the control unless they name a source.
-            this.DataContext = this;
+            // The control's content, not the control, takes it as DataContext, so its XAML binds to
+            // these properties while bindings on it from a parent keep the parent's DataContext.
+            ((FrameworkElement)this.Content).DataContext = this;
         }
         #endregion
 

@@ -178,10 +178,7 @@ namespace MilUI
             else
             {
                 var pattern = _patternAgent.GetPattern(_patternInfo.GetPatternIndex()) as IPatternTrain;
-                if (pattern != null && pattern.IsTrained())
-                {
-                    IsMainPatternTrained = true;
-                }
+                IsMainPatternTrained = pattern != null && pattern.IsTrained();
             }
         }
 
@@ -267,8 +264,11 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            _patternAgent.SetRunParam(_patternInfo, RunParam);
-            _patternAgent.Save(_patternInfo);
+            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != 0 || _patternAgent.Save(_patternInfo) != 0)
+            {
+                MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
+                return;
+            }
             InitIsMainPatternTrained();
             MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
         }
@@ -407,7 +407,11 @@ namespace MilUI
                         trainParam.TrainRoi = trainRoi.Clone() as ROI;
                         trainParam.TrainOrigin = trainOrigin.Clone() as Cross;
 
-                        pattern.Train(patternInfo, trainParam);
+                        if (pattern.Train(patternInfo, trainParam) != 0)
+                        {
+                            MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_TrainFailed);
+                            return;
+                        }
 
                         MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_TrainCompleted);
                     }
@@ -543,13 +547,15 @@ namespace MilUI
         }
 
         /// <summary>
-        /// Only train ROI events are handled; others are ignored. The angle is rounded to one
-        /// decimal with Math.Round's default to-even rule, so 12.25 becomes 12.2.
+        /// Only train ROI events are handled; others are ignored. TrainParam takes the ROI drawn on
+        /// the display, which may be the default one at the image center, with the angle rounded
+        /// to one decimal with Math.Round's default to-even rule, so 12.25 becomes 12.2.
         /// </summary>
         public void UpdateAngleOfRoi(eGraRoiType graRoiType, object param)
         {
             if (graRoiType == eGraRoiType.TrainRoi)
             {
+                TrainParam.TrainRoi = _cameraDisplay.GetTrainRoi();
                 TrainParam.TrainRoi.Angle.Degree = Math.Round((double)param, 1);
                 // Changing a nested value raises no notification by itself, so TrainParam is
                 // announced as a whole.

@@ -257,8 +257,8 @@ namespace MilUI
 
         /// <summary>
         /// Save takes the find region from the display when one is drawn, otherwise it keeps the
-        /// region already in RunParam, then stores the run parameters and writes the pattern. The
-        /// agent's return codes are not checked, so the completion message always appears.
+        /// region already in RunParam, then stores the run parameters and writes the pattern. A
+        /// nonzero return from either shows an error instead of the completion message.
         /// </summary>
         private void Save(object obj)
         {
@@ -267,9 +267,11 @@ namespace MilUI
                 RunParam.SetFindROI(this._cameraDisplay.GetFindRoi().Clone() as ROI);
             }
 
-            this._patternAgent.SetRunParam(this._patternInfo, this.RunParam);
-
-            this._patternAgent.Save(this._patternInfo);
+            if (this._patternAgent.SetRunParam(this._patternInfo, this.RunParam) != 0 || this._patternAgent.Save(this._patternInfo) != 0)
+            {
+                MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_SaveFailed);
+                return;
+            }
 
             MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_SaveCompleted);
         }
@@ -412,12 +414,16 @@ namespace MilUI
                             // the user drew disappear from the display once training starts.
                             this._cameraDisplay.ClearTrainGraphics(eGraphicToClear.All);
 
-                            this._patternAgent.Train(this._patternInfo, new PatternMatchingTrainParam
+                            if (this._patternAgent.Train(this._patternInfo, new PatternMatchingTrainParam
                             {
                                 TrainImage = image,
                                 TrainRoi = trainRoi.Clone() as ROI,
                                 TrainOrigin = trainOrigin.Clone() as Cross
-                            });
+                            }) != 0)
+                            {
+                                MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_TrainFailed);
+                                return;
+                            }
 
                             MessageBoxUtil.ShowMessageBoxOk(Resources.StrTokens.MSG_O_TrainCompleted);
                         }

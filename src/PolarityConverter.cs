@@ -17,8 +17,8 @@ namespace MilUI
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Parses the parameter text into the target enum type, so the parameter must be a
-            // valid member name.
-            return Enum.Parse(targetType, parameter.ToString());
+            // valid member name. Unchecking a button writes nothing.
+            return (bool)value ? Enum.Parse(targetType, parameter.ToString()) : Binding.DoNothing;
         }
     }
 }

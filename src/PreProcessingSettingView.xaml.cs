@@ -178,7 +178,8 @@ namespace MilUI
             }
 
             Stopwatch watch = Stopwatch.StartNew();
-            // The returned image replaces the field.
+            // The returned image replaces the field, whose previous buffer is freed first.
+            MilEnvironment.FreeImage(_preProcImage);
             _preProcImage = ImgPreProcessor.GetPreProcessedImage(_srcImage, PreProcParam);
             _logger.I($"Pre-Processing Time : {watch.ElapsedMilliseconds} ms", "ApplyThreshold");
 

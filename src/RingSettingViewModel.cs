@@ -24,6 +24,7 @@ namespace MilUI
         private MIL_ID _graphicContext = MIL.M_NULL;
         private MIL_ID _staticGraphicList = MIL.M_NULL;
         private MIL_ID _trainGraphic = MIL.M_NULL;
+        private MIL_ID _innerGraphic = MIL.M_NULL;
         private Window _parentWindow;
 
         /// <summary>
@@ -76,8 +77,9 @@ namespace MilUI
             MaxOuterRadius = imageSize.Height / 2;
         }
         /// <summary>
-        /// Draws one red guide centred on the image, chosen by ModelType. Only one label is kept,
-        /// so every later move and resize addresses the graphic registered by Add.
+        /// Draws one red guide centred on the image, chosen by ModelType. Its label is kept, so
+        /// every later move and resize addresses the graphic registered by Add; a ring's inner
+        /// circle keeps a label of its own.
         /// </summary>
         private void AddShapeGuide()
         {
@@ -97,10 +99,13 @@ namespace MilUI
                     MIL.MgraRectAngle(_graphicContext, _staticGraphicList, rect.CenterX, rect.CenterY, rect.Width, rect.Height, 0, MIL.M_CENTER_AND_DIMENSION);
                     break;
                 // Ring takes the trained inner and outer radii directly instead of width and
-                // height.
+                // height: an inner circle, which the mouse cannot select, and an outer circle.
                 case eModelType.Ring:
-                    MIL.MgraArc(_graphicContext, _staticGraphicList, imageCenter.X, imageCenter.Y, TrainParam.InnerRadius, TrainParam.OuterRadius, 0, 360);
-                    MIL.MgraArc(_graphicContext, _staticGraphicList, imageCenter.X, imageCenter.Y, TrainParam.InnerRadius, TrainParam.OuterRadius, 0, 360);
+                    MIL.MgraArc(_graphicContext, _staticGraphicList, imageCenter.X, imageCenter.Y, TrainParam.InnerRadius, TrainParam.InnerRadius, 0, 360);
+                    _trainGraphics.Add();
+                    _trainGraphics.SetSelectable(false);
+                    _innerGraphic = _trainGraphics.GetLastLabel();
+                    MIL.MgraArc(_graphicContext, _staticGraphicList, imageCenter.X, imageCenter.Y, TrainParam.OuterRadius, TrainParam.OuterRadius, 0, 360);
                     break;
             }
             _trainGraphics.Add();
@@ -190,12 +195,18 @@ namespace MilUI
         {
             MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.OriginX, dstPoint.X);
             MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.OriginY, dstPoint.Y);
+            // A ring's inner circle moves with the outer one.
+            if (_innerGraphic != MIL.M_NULL)
+            {
+                MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_innerGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.OriginX, dstPoint.X);
+                MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_innerGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.OriginY, dstPoint.Y);
+            }
         }
 
         /// <summary>
         /// Ellipse halves its inputs into radii, e.g. 300 by 100 gives radii of 150 and 50.
-        /// Rectangle uses them as full dimensions. Ring passes them unchanged. A ModelType outside
-        /// these cases changes nothing.
+        /// Rectangle uses them as full dimensions. Ring takes them as the radii of its inner and
+        /// outer circles. A ModelType outside these cases changes nothing.
         /// </summary>
         public void SliderChanged(double width, double height)
         {
@@ -210,8 +221,10 @@ namespace MilUI
                     MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.DimensionY, height);
                     break;
                 case eModelType.Ring:
-                    MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.RadiusA, width);
-                    MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.RadiusB, height);
+                    MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_innerGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.RadiusX, width);
+                    MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_innerGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.RadiusY, width);
+                    MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.RadiusX, height);
+                    MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)CustomGraphicAttribute.RadiusY, height);
                     break;
             }
         }

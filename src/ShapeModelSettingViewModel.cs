@@ -207,10 +207,11 @@ namespace MilUI
             MessageBoxResult result = MessageBoxUtil.ShowMessageBoxQuestion(StrTokens.MSG_Q_CopyPatternZero);
             if (result == MessageBoxResult.Yes)
             {
-                // Copies from the main pattern of this index into this pattern. Train parameters
-                // are not reloaded, only run parameters and fixtures.
+                // Copies from the main pattern of this index into this pattern, then reloads its
+                // train and run parameters and fixtures.
                 PatternInfo mainPatternInfo = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
                 if (_patternAgent.CopyPattern(mainPatternInfo.GetPatternIndex(), _patternInfo.GetPatternIndex()) == (int)eRetCode.R_OK) {
+                    InitTrainParam();
                     InitRunParam();
                     InitFixturePatterns();
 
@@ -250,9 +251,11 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            _patternAgent.SetRunParam(_patternInfo, RunParam);
-            // The Save return code is not checked; the completion message is shown either way.
-            _patternAgent.Save(_patternInfo);
+            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != (int)eRetCode.R_OK || _patternAgent.Save(_patternInfo) != (int)eRetCode.R_OK)
+            {
+                MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
+                return;
+            }
 
             MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
         }

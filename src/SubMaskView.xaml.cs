@@ -72,6 +72,7 @@ namespace MilUI
 
                     //SubPattern에 복사하고, Mask적용후 Save
                     int regionNo = 0;
+                    bool isSaved = true;
                     // One sub id per region; with a 2x2 layout and start 1, sub ids 1 to 4 receive
                     // regions 0 to 3.
                     foreach (var subId in Enumerable.Range(startPatternSubId, rows * cols))
@@ -90,17 +91,26 @@ namespace MilUI
 
                             var destPatternInfo = _patternAgent.GetPatternInfo(destInfo);
 
-                            _patternAgent.Save(destPatternInfo);
+                            if (_patternAgent.Save(destPatternInfo) != ErrorCodes.FUNC_OK)
+                            {
+                                isSaved = false;
+                            }
                         }
                         // The region number advances even when a copy fails, so region and sub id
                         // stay paired.
                         regionNo++;
+                    }
+                    if (!isSaved)
+                    {
+                        MessageBoxUtil.ShowMessageBoxError(VisionCommonUI.Resources.StrTokens.MSG_E_SaveFailed);
+                        return;
                     }
                     MessageBoxUtil.ShowMessageBoxOk(VisionCommonUI.Resources.StrTokens.MSG_O_SaveCompleted);
                 }
                 catch (Exception ex)
                 {
                     _logger.E(ex.Message, "Apply_Button_Click");
+                    MessageBoxUtil.ShowMessageBoxError(VisionCommonUI.Resources.StrTokens.MSG_E_SaveFailed);
                 }
                 finally
                 {
@@ -172,9 +182,9 @@ namespace MilUI
             TargetRangeItems.Clear();
             foreach (var startIndex in Enumerable.Range(1, 5))
             {
-                // A start is offered only if its last id stays below 5; with 2 regions the choices
-                // are "1 ~ 2", "2 ~ 3" and "3 ~ 4".
-                if (startIndex + regionCount - 1 < 5)
+                // A start is offered only if its last id stays within 5; with 2 regions the choices
+                // are "1 ~ 2", "2 ~ 3", "3 ~ 4" and "4 ~ 5".
+                if (startIndex + regionCount - 1 <= 5)
                 {
                     TargetRangeItems.Add(GetTargetIdRange(startIndex, regionCount));
                 }

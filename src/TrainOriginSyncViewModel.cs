@@ -40,9 +40,10 @@ namespace MilUI
         private int _selectedPatternIndex;
         /// <summary>
         /// Setting the index recomputes every offset against the new reference, so a selection
-        /// change always refreshes the whole list.
+        /// change always refreshes the whole list. The index is kept only when it names a row, so
+        /// a cleared selection (minus one) leaves the last reference in place.
         /// </summary>
-        public int SelectedPatternIndex { get { return _selectedPatternIndex; } set { _selectedPatternIndex = value; CalcOriginOffset(value); } }
+        public int SelectedPatternIndex { get { return _selectedPatternIndex; } set { CalcOriginOffset(value); } }
         #endregion
 
         #region Member Variables
@@ -111,7 +112,8 @@ namespace MilUI
         private void CalcOriginOffset(int selectedIndex)
         {
             // An index past the end is logged and ignored; a negative index, such as minus one
-            // from a cleared selection, is skipped by the next check.
+            // from a cleared selection, is skipped by the next check. Either way the kept index
+            // stays as it was.
             if (TrainOriginInfos.Count <= selectedIndex)
             {
                 _logger.FuncE($"TrainOriginInfos does not contain the index [{selectedIndex}].", "CalcOriginOffset");
@@ -159,9 +161,9 @@ namespace MilUI
         {
             _milCameraDisplay.ClearMeasureGraphics(eGraphicToClear.GraphicList);
 
-            // The selection is kept before the list is replaced, so the same index is used as
-            // reference after the search.
-            int selected = _selectedPatternIndex;
+            // The selected pattern, not its row, is kept before the list is replaced, since rows
+            // of patterns not found drop out; its new row is the reference after the search.
+            int selectedSubId = _selectedPatternIndex < TrainOriginInfos.Count ? TrainOriginInfos[_selectedPatternIndex].PaternInfo.GetPatternSubId() : -1;
 
             ObservableCollection<TrainOriginInfo> patternOrginPoints = new ObservableCollection<TrainOriginInfo>();
             List<int> failedPatternSubIds = new List<int>();
@@ -195,9 +197,10 @@ namespace MilUI
             }
 
             TrainOriginInfos = patternOrginPoints;
-            // If patterns were missed, the kept index may exceed the shorter list; the offset
-            // calculation then only logs the error.
-            CalcOriginOffset(selected);
+            // Announced here too, because the offset calculation announces nothing for an empty
+            // list. If the selected pattern was missed, the first row becomes the reference.
+            NotifyPropertyChanged(nameof(TrainOriginInfos));
+            CalcOriginOffset(Math.Max(0, patternOrginPoints.ToList().FindIndex(x => x.PaternInfo.GetPatternSubId() == selectedSubId)));
 
             if (0 < failedPatternSubIds.Count)
             {
@@ -220,6 +223,7 @@ namespace MilUI
 
             if (result == MessageBoxResult.Yes)
             {
+                bool isSaved = true;
                 foreach (TrainOriginInfo vi in TrainOriginInfos)
                 {
                     // The reference pattern is compared by its pattern info and left unchanged.
@@ -237,7 +241,19 @@ namespace MilUI
                     _logger.I($"newTrainOrigin : {newTrainOriginInModel.Origin}");
                     (pattern as IPatternMask).SetTrainOrigin(newTrainOriginInModel);
 
-                    (pattern as IPatternFinder).Save();       
+                    if ((pattern as IPatternFinder).Save() != ErrorCodes.FUNC_OK)
+                    {
+                        isSaved = false;
+                    }
+                    // The pattern is now found at the reference point, so its offset is spent and a
+                    // second SyncXY adds nothing.
+                    vi.OriginPoint = TrainOriginInfos[SelectedPatternIndex].OriginPoint.Clone() as ImagePoint;
+                }
+                CalcOriginOffset(SelectedPatternIndex);
+                if (!isSaved)
+                {
+                    MessageBoxUtil.ShowMessageBoxError(VisionCommonUI.Resources.StrTokens.MSG_E_SaveFailed);
+                    return;
                 }
                 MessageBoxUtil.ShowMessageBoxOk(VisionCommonUI.Resources.StrTokens.MSG_O_SaveCompleted);
             }
@@ -249,6 +265,7 @@ namespace MilUI
 
             if (result == MessageBoxResult.Yes)
             {
+                bool isSaved = true;
                 foreach (TrainOriginInfo vi in TrainOriginInfos)
                 {
                     if (vi.PaternInfo == TrainOriginInfos[SelectedPatternIndex].PaternInfo)
@@ -286,11 +303,22 @@ namespace MilUI
                     // Run parameters are read before training and written back afterwards, so
                     // retraining keeps the previous search settings.
                     pattern.SetRunParam(runParam);
-                    pattern.Save();
+                    if (pattern.Save() != ErrorCodes.FUNC_OK)
+                    {
+                        isSaved = false;
+                    }
+                    // The pattern now takes the reference angle, so its angle offset is spent.
+                    vi.T = TrainOriginInfos[SelectedPatternIndex].T.Clone() as Angle;
 
                     MilEnvironment.FreeImage(grayModelImage);
                     MilEnvironment.FreeImage(maskImage);
                     MilEnvironment.FreeImage(newTrainImage);
+                }
+                CalcOriginOffset(SelectedPatternIndex);
+                if (!isSaved)
+                {
+                    MessageBoxUtil.ShowMessageBoxError(VisionCommonUI.Resources.StrTokens.MSG_E_SaveFailed);
+                    return;
                 }
                 MessageBoxUtil.ShowMessageBoxOk(VisionCommonUI.Resources.StrTokens.MSG_O_SaveCompleted);
             }

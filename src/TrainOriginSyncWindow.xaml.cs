@@ -58,11 +58,12 @@ namespace MilUI
         }
 
         /// <summary>
-        /// Disposes the view on closing without cancelling, so closing always goes ahead.
+        /// Disposes the view on closing without cancelling, then raises Closing for subscribers.
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
             _trainOriginSyncView.Dispose();
+            base.OnClosing(e);
         }
         #endregion
     }

@@ -14,8 +14,5 @@ namespace Actions
         /// <summary>Rectangle width and height.</summary>
         DimensionX = (int)MIL.M_SIZE_X,
         DimensionY = (int)MIL.M_SIZE_Y,
-        /// <summary>The ring guide is one arc with the inner and outer radius as its two radii.</summary>
-        RadiusA = RadiusX,
-        RadiusB = RadiusY,
     }
 }

@@ -9,7 +9,7 @@ namespace MilPattern
     /// </summary>
     public static class MaskRegionUtil
     {
-        /// <summary>Layouts of at most four regions, one sub-pattern (ids 1 to 4) per region.</summary>
+        /// <summary>Layouts of at most four regions, one sub-pattern (ids 1 to 5) per region.</summary>
         public static IEnumerable<string> GetMaskLayoutForSubPatternWithMask()
         {
             return new List<string> { "1x2", "2x1", "1x3", "3x1", "2x2", "1x4", "4x1" };

@@ -20,6 +20,7 @@ namespace VisionCommonUI.Resources
         public const string MSG_E_PatternNotActivated = "The pattern is not activated.";
         public const string MSG_E_PatternNotTrained = "The pattern is not trained.";
         public const string MSG_E_TrainFailed = "Training failed.";
+        public const string MSG_E_SaveFailed = "Saving failed.";
         public const string MSG_E_TrainRoiNotSet = "Set the train ROI first.";
         public const string MSG_E_InvalidTrainOrigin = "The train origin lies outside the find ROI.";
         public const string MSG_E_ImageNotReady = "No image to inspect. Grab or load an image first.";
