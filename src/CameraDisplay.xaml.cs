@@ -146,13 +146,13 @@ namespace MilUI
         private void SetObservable()
         {
             _EventDisposable = VisionEnv.AuroraEnv.EventObservable
-                .AsObservable("DiplayModeEvent_On")
+                .AsObservable(DiplayModeEvent.On)
                 .Where(x => x.From == _FovRecipe.FovName)
                 .Where(x => (x.Param as DisplayModeParam).DisplayType == _DisplayType)
                 .Subscribe(msg => OnDisplayMode(msg));
 
             _EventOffDisposable = VisionEnv.AuroraEnv.EventObservable
-                .AsObservable("DiplayModeEvent_Off")
+                .AsObservable(DiplayModeEvent.Off)
                 .Where(x => x.From == _FovRecipe.FovName)
                 .Where(x => (x.Param as DisplayModeParam).DisplayType == _DisplayType)
                 .Subscribe(msg => OffDisplayMode(msg));
@@ -462,7 +462,7 @@ namespace MilUI
 
         public eDisplayType GetDisplayType()
         {
-            return (eDisplayType)_DisplayType;
+            return _DisplayType;
         }
 
         public int RulerModeOn(eDisplayMode displayMode)
@@ -691,10 +691,10 @@ namespace MilUI
                 _trainGraphics.Remove((MIL_INT)(_trainRoiLabel));
             }
 
-            double val;
-            val = 1090453504;
+            double color;
+            color = 1090453504;
 
-            MIL.MgraColor(GraphicContext, val);
+            MIL.MgraColor(GraphicContext, color);
 
             MIL.MgraRectAngle(GraphicContext, StaticGraphicList, trainRoi.CenterX, trainRoi.CenterY, trainRoi.Width, trainRoi.Height, trainRoi.Angle.Degree, 2);
 
@@ -732,8 +732,7 @@ namespace MilUI
 
             MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)_trainRoiLabel), MIL.M_DEFAULT, 2048, ref roiAngle);
 
-            var ret = new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
-            return ret;
+            return new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
         }
 
         public void UpdateAngleOfTrainRoi(double roiAngle)
@@ -858,11 +857,11 @@ namespace MilUI
 
                 if (isRotatable)
                 {
-                    MIL.MgraControlList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)(label)), MIL.M_DEFAULT, 52, MIL.M_ENABLE);
+                    MIL.MgraControlList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(label), MIL.M_DEFAULT, 52, MIL.M_ENABLE);
                 }
                 else
                 {
-                    MIL.MgraControlList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)(label)), MIL.M_DEFAULT, 52, MIL.M_DISABLE);
+                    MIL.MgraControlList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(label), MIL.M_DEFAULT, 52, MIL.M_DISABLE);
                 }
 
                 _multiGraphicLabels.Add(label);
@@ -895,9 +894,7 @@ namespace MilUI
 
             MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)_findRoiLabel), MIL.M_DEFAULT, 2048, ref roiAngle);
 
-            var roi = new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
-
-            return roi;
+            return new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
         }
 
         public ROI GetFindRoi(MIL_ID roiLabel)
@@ -911,25 +908,21 @@ namespace MilUI
 
             MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)roiLabel), MIL.M_DEFAULT, 2048, ref roiAngle);
 
-            var roi = new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
-
-            return roi;
+            return new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
         }
 
         public ROI GetFindRoi(MIL_INT roiLabel)
         {
             double ulx = 0, uly = 0, lrx = 0, lry = 0, roiAngle = 0;
 
-            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)roiLabel), MIL.M_DEFAULT, 13312, ref ulx);
-            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)roiLabel), MIL.M_DEFAULT, 17408, ref uly);
-            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)roiLabel), MIL.M_DEFAULT, 1212, ref lrx);
-            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)roiLabel), MIL.M_DEFAULT, 1213, ref lry);
+            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(roiLabel), MIL.M_DEFAULT, 13312, ref ulx);
+            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(roiLabel), MIL.M_DEFAULT, 17408, ref uly);
+            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(roiLabel), MIL.M_DEFAULT, 1212, ref lrx);
+            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(roiLabel), MIL.M_DEFAULT, 1213, ref lry);
 
-            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)roiLabel), MIL.M_DEFAULT, 2048, ref roiAngle);
+            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(roiLabel), MIL.M_DEFAULT, 2048, ref roiAngle);
 
-            var roi = new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
-
-            return roi;
+            return new ROI(ulx, uly, lrx, lry, Angle.CreateWithDegree(roiAngle));
         }
 
         public void UpdateAngleOfFindRoi(double roiAngle)
@@ -1074,7 +1067,7 @@ namespace MilUI
         public void SetVisibility()
         {
             var pos = VisionRecipeManager.GetFovUiPos(_FovRecipe, _DisplayType);
-            CameraViewManager.Instance.SetVisibilities(_FovInfo, pos, (eDisplayType)_DisplayType);
+            CameraViewManager.Instance.SetVisibilities(_FovInfo, pos, _DisplayType);
         }
 
         private void winFormPanel_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)

@@ -45,8 +45,8 @@ namespace MilUI
         private FovRecipe _FovRecipe; 
         private eFovUiPos _FovUiPos = eFovUiPos.NONE;
 
-        private System.Windows.Media.SolidColorBrush BRUSH_STATE_ON = (System.Windows.Media.SolidColorBrush)Brushes.LimeGreen;
-        private System.Windows.Media.SolidColorBrush BRUSH_STATE_OFF = (System.Windows.Media.SolidColorBrush)Brushes.White;
+        private System.Windows.Media.SolidColorBrush BRUSH_STATE_ON = Brushes.LimeGreen;
+        private System.Windows.Media.SolidColorBrush BRUSH_STATE_OFF = Brushes.White;
 
         private List<Border> _GridModeBorders; 
         private List<Border> _RulerModeBorders; 

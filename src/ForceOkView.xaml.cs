@@ -106,7 +106,7 @@ namespace MilUI
         private MilGraphics? _milGraphics;
 
         const double ZOOM_STEP = 0.1;
-        private MIL_ID COLOR_FORCE_OK_POINT = (MIL_ID)1073742079;
+        private MIL_ID COLOR_FORCE_OK_POINT = (MIL_ID)MIL.M_COLOR_RED;
 
         private int _crossLength = 100;
 
@@ -248,14 +248,13 @@ namespace MilUI
             // same bounds check and redraw.
             forceOkMode.SetForceOkPoint = SetForceOkPoint;
 
-            // The On and Off messages are paired by FOV name and literal event string. Keep both
-            // strings exactly as written here and in ResetDisplayMode.
-            VisionEnv.AuroraEnv.EventPublisher.Publish(new Aurora.Api.EventMessage(_fovInfo!.FovName, "DiplayModeEvent_On", new DisplayModeParam(eDisplayType.ForceOk, forceOkMode)));
+            // The On and Off messages are paired by FOV name and event key.
+            VisionEnv.AuroraEnv.EventPublisher.Publish(new Aurora.Api.EventMessage(_fovInfo!.FovName, DiplayModeEvent.On, new DisplayModeParam(eDisplayType.ForceOk, forceOkMode)));
         }
 
         private void ResetDisplayMode()
         {
-            VisionEnv.AuroraEnv.EventPublisher.Publish(new Aurora.Api.EventMessage(_fovInfo!.FovName, "DiplayModeEvent_Off", new DisplayModeParam(eDisplayType.ForceOk, null)));
+            VisionEnv.AuroraEnv.EventPublisher.Publish(new Aurora.Api.EventMessage(_fovInfo!.FovName, DiplayModeEvent.Off, new DisplayModeParam(eDisplayType.ForceOk, null)));
 
         }
 
