@@ -27,7 +27,7 @@ namespace MilUI
         /// expect for each parameter.
         /// </summary>
         const long UPDATE_GRAPHIC_LIST = 10564;
-        const long LIST = 0x08000000;
+        const long LIST = MIL.M_LIST;
         const long LAST_LABEL = 1520;
         const long OFFSET_X = 1205;
         const long OFFSET_Y = 1206;
@@ -37,7 +37,7 @@ namespace MilUI
         const long LINES_CONTROL_FLAG = 16;
         const long VECTORS_MODE = 444;
         const long VECTORS_CONTROL_FLAG = 8;
-        const long CENTER_AND_DIMENSION = 2;
+        const long CENTER_AND_DIMENSION = MIL.M_CENTER_AND_DIMENSION;
         const long BACKGROUND_MODE = 12;
         const long TRANSPARENT = 0x01000059;
         const long FONT_X_SCALE = 8;

@@ -121,9 +121,9 @@ namespace MilUI
         }
         public void DrawRefLine(Aurora.Api.DataType.ImageSize imageSize, Angle errRotation)
         {
-            var camSpecRecipe = VisionRecipeManager.GetRefPointRecipe(_fovInfo);
+            var refPointRecipe = VisionRecipeManager.GetRefPointRecipe(_fovInfo);
 
-            if (camSpecRecipe is null)
+            if (refPointRecipe is null)
             {
                 _Logger.E("refPointRecipe is null", "DrawRefLine");
                 return;
@@ -131,7 +131,7 @@ namespace MilUI
 
             // A zero offset means the reference point is at the centre, which the orange cross
             // already marks.
-            if (camSpecRecipe.Offset.X == 0 && camSpecRecipe.Offset.Y == 0)
+            if (refPointRecipe.Offset.X == 0 && refPointRecipe.Offset.Y == 0)
             {
                 return;
             }
@@ -267,7 +267,7 @@ namespace MilUI
                 var xAxis = new ImagePoint(100, 0);
                 var yAxis = new ImagePoint(0, 100);
 
-                xAxis = (MathUtil.Rotate(xAxis, RotationX) as ImagePoint);
+                xAxis = MathUtil.Rotate(xAxis, RotationX);
                 // FlipY is +1 or -1 and mirrors only the Y arrow.
                 yAxis = (MathUtil.Rotate(yAxis, RotationX) * FlipY) as ImagePoint;
 

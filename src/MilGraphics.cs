@@ -20,7 +20,7 @@ namespace MilUI
         private const long TranslatableControl = 53;
         private const long FixedAspectRatioControl = 1220;
         private const long SpecificFeaturesControl = 1778;
-        private const long ListIndex = 134217728;
+        private const long ListIndex = MIL.M_LIST;
         private const long LastLabelInquiry = 1520;
         /// <summary>
         /// The value GetLastLabel returns when no graphic has a label; Add and the Set* methods

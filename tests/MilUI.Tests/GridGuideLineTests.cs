@@ -8,7 +8,7 @@ namespace MilUI.Tests
 {
     public class GridGuideLineTests
     {
-        const long Grey = 0x40A4A0A0, Orange = 0x4000A5FF, Cyan = 0x4000FFFF;
+        const long Grey = 0x40A4A0A0, Orange = 0x4000A5FF, Yellow = 0x4000FFFF;
         readonly Bench _bench = new Bench();
 
         GridGuideLine Grid(FovInfo fov) => new GridGuideLine(_bench.Display, _bench.Context, _bench.List, fov);
@@ -67,7 +67,7 @@ namespace MilUI.Tests
             var items = _bench.Items;
             Assert.Equal(new[] { "lines", "lines", "lines", "vectors", "text", "text" }, items.Select(g => g.Kind));
             // (1, 0.5) mm from the centre at 0.01 mm per pixel.
-            Assert.Equal(Cyan, items[2].Color);
+            Assert.Equal(Yellow, items[2].Color);
             Assert.Equal((700.0, 0.0, 700.0, 900.0), items[2].Seg(0));
             Assert.Equal((0.0, 500.0, 1200.0, 500.0), items[2].Seg(1));
             // Stage X turned 90° from the image X, stage Y flipped, from 150 px inside the top-right corner.
