@@ -35,15 +35,15 @@ namespace MilUI
         public void SliderChangedEventHandler(object sender, EventArgs e)
         {
             // Throws if DataContext holds another type.
-            CircleSettingViewModel rec = (CircleSettingViewModel)this.DataContext;
+            CircleSettingViewModel viewModel = (CircleSettingViewModel)this.DataContext;
 
-            if (rec == null)
+            if (viewModel == null)
                 return;
 
             // Expects SliderChangedEventArgs; any other args type throws here.
             double value = ((SliderChangedEventArgs)e).NewValue;
 
-            rec.SliderChanged(value);
+            viewModel.SliderChanged(value);
         }
         #endregion
 

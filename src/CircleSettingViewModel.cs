@@ -208,8 +208,8 @@ namespace MilUI
         /// </summary>
         public void SliderChanged(double radius)
         {
-            MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, 1210, radius);
-            MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, 1211, radius);
+            MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)Actions.CustomGraphicAttribute.RadiusX, radius);
+            MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_trainGraphic), MIL.M_DEFAULT, (int)Actions.CustomGraphicAttribute.RadiusY, radius);
         }
 
         private void Apply(object obj)

@@ -398,8 +398,6 @@ namespace MilUI
                         MIL_ID trainImage = _cameraDisplay.GetImage();
                         _cameraDisplay.ClearTrainGraphics(eGraphicToClear.All);
 
-                        var pattern = _patternAgent;
-                        var patternInfo = _patternInfo;
                         var trainParam = new ImageModelFinderTrainParam();
                         trainParam.TrainImage = trainImage;
                         // The ROI and origin were fetched before the clear. Cloning keeps the
@@ -407,7 +405,7 @@ namespace MilUI
                         trainParam.TrainRoi = trainRoi.Clone() as ROI;
                         trainParam.TrainOrigin = trainOrigin.Clone() as Cross;
 
-                        if (pattern.Train(patternInfo, trainParam) != 0)
+                        if (_patternAgent.Train(_patternInfo, trainParam) != 0)
                         {
                             MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_TrainFailed);
                             return;

@@ -197,9 +197,9 @@ namespace MilUI
         /// </summary>
         private void VisibleChanged(object obj)
         {
-            bool isActivated = (bool)obj;
+            bool isVisible = (bool)obj;
 
-            if (!isActivated)
+            if (!isVisible)
             {
                 this.CloseChildWindow();
                 this.ClosingWindow();

@@ -35,8 +35,8 @@ namespace MilUI
             var viewModel = (RingSettingViewModel)this.DataContext;
             if (viewModel != null)
             {
-                double innerRadius = ((UCContentSlider)sliderInnerRadius).KeyValue;
-                double outerRadius = ((UCContentSlider)sliderOuterRadius).KeyValue;
+                double innerRadius = sliderInnerRadius.KeyValue;
+                double outerRadius = sliderOuterRadius.KeyValue;
                 viewModel.SliderChanged(innerRadius, outerRadius);
             }
         }

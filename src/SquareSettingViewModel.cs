@@ -103,7 +103,7 @@ namespace MilUI
             var center = _cameraDisplay.GetImage().GetImageCenter();
             double width = TrainParam.Width;
             Matrox.MatroxImagingLibrary.MIL.MgraColor(_graphicContext, 1090453504.0);
-            Matrox.MatroxImagingLibrary.MIL.MgraRectAngle(_graphicContext, _staticGraphicList, center.X, center.Y, width, width, 0.0, 2L);
+            Matrox.MatroxImagingLibrary.MIL.MgraRectAngle(_graphicContext, _staticGraphicList, center.X, center.Y, width, width, 0.0, Matrox.MatroxImagingLibrary.MIL.M_CENTER_AND_DIMENSION);
 
             _trainGraphics.Add();
             _trainGraphics.SetResizable(false);

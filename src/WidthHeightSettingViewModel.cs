@@ -116,7 +116,7 @@ namespace MilUI
 
                 case eModelType.SQUARE:
                     var roi = new ROI(center, width, height);
-                    Matrox.MatroxImagingLibrary.MIL.MgraRectAngle(_graphicContext, _staticGraphicList, roi.CenterX, roi.CenterY, roi.Width, roi.Height, 0.0, 2L);
+                    Matrox.MatroxImagingLibrary.MIL.MgraRectAngle(_graphicContext, _staticGraphicList, roi.CenterX, roi.CenterY, roi.Width, roi.Height, 0.0, Matrox.MatroxImagingLibrary.MIL.M_CENTER_AND_DIMENSION);
                     break;
 
                 default:
@@ -227,10 +227,10 @@ namespace MilUI
             {
                 case eModelType.CIRCLE:
                     Matrox.MatroxImagingLibrary.MIL.MgraControlList(_staticGraphicList, Matrox.MatroxImagingLibrary.MIL.M_GRAPHIC_LABEL(_trainGraphic), Matrox.MatroxImagingLibrary.MIL.M_DEFAULT,
-                      1210L, width * 0.5);
+                      (int)Actions.CustomGraphicAttribute.RadiusX, width * 0.5);
 
                     Matrox.MatroxImagingLibrary.MIL.MgraControlList(_staticGraphicList, Matrox.MatroxImagingLibrary.MIL.M_GRAPHIC_LABEL(_trainGraphic), Matrox.MatroxImagingLibrary.MIL.M_DEFAULT,
-                        1211L, height * 0.5);
+                        (int)Actions.CustomGraphicAttribute.RadiusY, height * 0.5);
                     break;
 
                 case eModelType.SQUARE:
