@@ -119,7 +119,7 @@ namespace MilUI
 
             // The PATTERN_EDITTING event carries, in Param, a position in the list of main
             // patterns followed by sub-patterns. CloseWindow disposes the subscription.
-            _eventDisposable = VisionEnv.AuroraEnv.EventObservable.AsObservable(VisionEventId.PATTERN_EDITTING).Subscribe(subid => UpdateIdx(subid));
+            _eventDisposable = VisionEnv.AuroraEnv.EventObservable.AsObservable(VisionEventId.PATTERN_EDITTING).Subscribe(eventMessage => UpdateIdx(eventMessage));
         }
 
         /// <summary>
@@ -127,9 +127,9 @@ namespace MilUI
         /// 3 sub-patterns, 0 selects the main pattern and 2 selects the second sub-pattern. The
         /// existence check is made on _patternInfo's index, not on the selected entry.
         /// </summary>
-        object UpdateIdx(EventMessage subid)
+        object UpdateIdx(EventMessage eventMessage)
         {
-            int idx = Convert.ToInt32(subid.Param);
+            int idx = Convert.ToInt32(eventMessage.Param);
             IDX = idx.ToString();
 
             var mainPatternList = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId());
@@ -480,7 +480,7 @@ namespace MilUI
                 _cameraDisplay.ClearFindGraphics();
                 _cameraDisplay.ClearMeasureGraphics();
 
-                patternResult = _patternAgent.Find(_patternInfo, image, _cameraDisplay) as PatternResult;
+                patternResult = _patternAgent.Find(_patternInfo, image, _cameraDisplay);
                 // The result is drawn even when nothing was found, before the not-found message
                 // appears.
                 _patternAgent.Draw(_patternInfo, patternResult, _cameraDisplay);

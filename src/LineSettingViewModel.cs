@@ -186,8 +186,8 @@ namespace MilUI
         {
             // The command parameter must be a bool; any other type throws on this cast. False
             // means the panel is being hidden.
-            var closing = (bool)obj;
-            if (closing == false)
+            var isVisible = (bool)obj;
+            if (isVisible == false)
             {
                 // The child window is closed first so its graphics are not left on the camera
                 // display after the result graphics are cleared.

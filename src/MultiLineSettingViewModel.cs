@@ -130,11 +130,11 @@ namespace MilUI
         {
             // The command parameter is expected to be a bool visibility flag; any other type makes
             // this cast throw.
-            var flag = (bool)obj;
+            var isVisible = (bool)obj;
 
             // On hide, the preprocessing window is closed and find graphics cleared; on show, old
             // find and measure graphics are cleared so stale results are not shown.
-            if (flag == false)
+            if (isVisible == false)
             {
                 CloseChildWindow();
                 ClosingWindow();
@@ -157,7 +157,7 @@ namespace MilUI
                 int ret = _patternAgent.CopyPattern(pi.GetPatternIndex(), _patternInfo.GetPatternIndex());
                 // Zero means success; on any other value nothing in the dialog is refreshed and no
                 // message is shown.
-                if (ret == 0)
+                if (ret == ErrorCodes.FUNC_OK)
                 {
                     InitRunParam();
                     InitFixturePatterns();
@@ -174,10 +174,10 @@ namespace MilUI
             if (!_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()))
             {
                 int ret = _patternAgent.Create(_patternInfo);
-                if (ret == 0)
+                if (ret == ErrorCodes.FUNC_OK)
                 {
                     ret = _patternAgent.Save(_patternInfo);
-                    if (ret == 0)
+                    if (ret == ErrorCodes.FUNC_OK)
                     {
                         InitRunParam();
                         InitFixturePatterns();
@@ -218,11 +218,11 @@ namespace MilUI
                 if (roi_num != null && roi_num.TryGetValue(i, out MIL_INT roiLabel))
                     rp.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
                 ret = _patternAgent.SetRunParam(_target_patterns[i], rp);
-                saved &= ret == 0;
+                saved &= ret == ErrorCodes.FUNC_OK;
                 // One failing pattern does not stop the rest; the failure is returned once all
                 // have been saved.
                 ret = _patternAgent.Save(_target_patterns[i]);
-                saved &= ret == 0;
+                saved &= ret == ErrorCodes.FUNC_OK;
             }
             return saved;
         }
@@ -244,7 +244,7 @@ namespace MilUI
                     int ret = _patternAgent.Remove(_patternInfo);
                     // Only the button state is updated after removal; RunParam keeps the removed
                     // pattern's values until reloaded.
-                    if (ret == 0)
+                    if (ret == ErrorCodes.FUNC_OK)
                     {
                         UpdateControlButtons(false);
                     }
