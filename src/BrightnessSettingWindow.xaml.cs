@@ -77,10 +77,10 @@ namespace MilUI
         {
             // Sub ids run from 1 to 4. The main tab is added first, so tab order is main, then 1
             // to 4.
-            for (int iPatternIndex = 1; iPatternIndex < 5; iPatternIndex++)
+            for (int subPatternId = 1; subPatternId < 5; subPatternId++)
             {
                 PatternInfo patternInfo;
-                var subPatternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, iPatternIndex);
+                var subPatternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, subPatternId);
                 if (_patternAgent.IsPatternExist(subPatternIndex))
                 {
                     patternInfo = _patternAgent.GetPatternInfo(subPatternIndex);
@@ -92,8 +92,8 @@ namespace MilUI
                     // becomes "Mark_2". This window does not register it; that needs Create in its
                     // tab.
                     patternInfo = _patternInfo.Clone() as PatternInfo;
-                    patternInfo.SetPatternSubId(iPatternIndex);
-                    patternInfo.Description += string.Format(string.Format("_{0}", iPatternIndex));
+                    patternInfo.SetPatternSubId(subPatternId);
+                    patternInfo.Description += string.Format(string.Format("_{0}", subPatternId));
                 }
 
                 AddPatternTabControl(subPatternTabControl, _patternAgent, patternInfo, _milCameraDisplay, _fovInfo);

@@ -79,13 +79,13 @@ namespace MilUI {
         /// or not in Init, nothing happens and nothing is logged.
         /// </summary>
         public override void StartFindSeq(PatternInfo patternInfo) {
-            ISequence manualCalibrationSeq = VisionEnv.AuroraEnv.SequenceEntry[VisionKeys.ManualFindSeqKey];
-            if (manualCalibrationSeq != null && manualCalibrationSeq.RunState == SequenceRunState.Init) {
+            ISequence manualFindSeq = VisionEnv.AuroraEnv.SequenceEntry[VisionKeys.ManualFindSeqKey];
+            if (manualFindSeq != null && manualFindSeq.RunState == SequenceRunState.Init) {
                 CameraDisplay cameraDisplay = _CameraView.GetDisplay();
                 cameraDisplay.ClearMeasureGraphics(eGraphicToClear.Measure);
                 MIL_ID image = cameraDisplay.GetImage();
                 FindSeqParams seqParams = new FindSeqParams(image, _FovInfo, patternInfo, eDisplayType.Graphics, eSeqMode.Normal);
-                manualCalibrationSeq.Start(seqParams);
+                manualFindSeq.Start(seqParams);
             }
         }
 

@@ -79,15 +79,15 @@ namespace MilUI {
         /// silently.
         /// </summary>
         public override void StartFindSeq(PatternInfo patternInfo) {
-            ISequence manualCalibrationSeq = VisionEnv.AuroraEnv.SequenceEntry[VisionKeys.ManualFindSeqKey];        //manual find seq key. 를 가져옴.
-            if (manualCalibrationSeq != null && manualCalibrationSeq.RunState == SequenceRunState.Init) {
+            ISequence manualFindSeq = VisionEnv.AuroraEnv.SequenceEntry[VisionKeys.ManualFindSeqKey];        //manual find seq key. 를 가져옴.
+            if (manualFindSeq != null && manualFindSeq.RunState == SequenceRunState.Init) {
                 CameraDisplay cameraDisplay = _CameraView.GetDisplay();
                 // Old measure graphics are cleared first so earlier results are not drawn over the
                 // new ones.
                 cameraDisplay.ClearMeasureGraphics(eGraphicToClear.Measure);
                 MIL_ID image = cameraDisplay.GetImage();
                 FindSeqParams seqParams = new FindSeqParams(image, _FovInfo, patternInfo, eDisplayType.Graphics, eSeqMode.Normal);
-                manualCalibrationSeq.Start(seqParams);
+                manualFindSeq.Start(seqParams);
             }
         }
 

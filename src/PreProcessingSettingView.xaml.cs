@@ -141,7 +141,7 @@ namespace MilUI
         private void InitImageBuffers()
         {
             // TEST 결과가 넘어오지 않았을 경우를 대비 하여 페턴인포에서 시스템ID를 재사용한다.
-            _systemId = (Matrox.MatroxImagingLibrary.MIL_ID)_patternInfo.MilSystemId;
+            _systemId = _patternInfo.MilSystemId;
 
             // Without a system, no buffers are allocated and the image fields stay M_NULL.
             if (_systemId == Matrox.MatroxImagingLibrary.MIL.M_NULL)

@@ -61,10 +61,10 @@ namespace MilUI
                         RemoveAllSubPatterns();
                     }
 
-                    var srcInfo = _patternAgent.GetPattern(_patternInfo.GetPatternIndex()) as IPatternMask;
+                    var srcPattern = _patternAgent.GetPattern(_patternInfo.GetPatternIndex()) as IPatternMask;
                     // One mask image buffer is reused for every target; it is cleared and
                     // rewritten each time and freed once in finally.
-                    maskImageId = srcInfo.GetMaskImage();
+                    maskImageId = srcPattern.GetMaskImage();
 
                     int rows = MaskRegionUtil.GetMaskLayoutRowCount(maskLayout);
                     int cols = MaskRegionUtil.GetMaskLayoutColCount(maskLayout);
@@ -77,19 +77,19 @@ namespace MilUI
                     // regions 0 to 3.
                     foreach (var subId in Enumerable.Range(startPatternSubId, rows * cols))
                     {
-                        var destInfo = _patternInfo.GetPatternIndex().Clone() as PatternIndex;
-                        destInfo.PatternSubId = subId;
+                        var destPatternIndex = _patternInfo.GetPatternIndex().Clone() as PatternIndex;
+                        destPatternIndex.PatternSubId = subId;
 
-                        if(_patternAgent.CopyPattern(_patternInfo.GetPatternIndex(), destInfo) == ErrorCodes.FUNC_OK)
+                        if(_patternAgent.CopyPattern(_patternInfo.GetPatternIndex(), destPatternIndex) == ErrorCodes.FUNC_OK)
                         {
-                            var destPattern = _patternAgent.GetPattern(destInfo) as IPatternMask;
+                            var destPattern = _patternAgent.GetPattern(destPatternIndex) as IPatternMask;
 
                             //mask이미지는 clear후 region셋
                             MilEnvironment.ClearImage(maskImageId);
                             MaskRegionUtil.SetMaskToImage(maskImageId, rows, cols, regionNo);
                             destPattern.SetMaskImage(maskImageId);
 
-                            var destPatternInfo = _patternAgent.GetPatternInfo(destInfo);
+                            var destPatternInfo = _patternAgent.GetPatternInfo(destPatternIndex);
 
                             if (_patternAgent.Save(destPatternInfo) != ErrorCodes.FUNC_OK)
                             {
