@@ -104,7 +104,7 @@ namespace MilUI
                     // not registered until Create is pressed on its tab.
                     info = _patternInfo.Clone() as PatternInfo;
                     info.SetPatternSubId(id);
-                    info.Description += string.Format($"_{id}");
+                    info.Description += $"_{id}";
                 }
 
                 AddPatternTabControl(subPatternTabControl, _patternAgent, info, _milCameraDisplay, _fovInfo);

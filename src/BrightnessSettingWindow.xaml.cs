@@ -93,7 +93,7 @@ namespace MilUI
                     // tab.
                     patternInfo = _patternInfo.Clone() as PatternInfo;
                     patternInfo.SetPatternSubId(subPatternId);
-                    patternInfo.Description += string.Format(string.Format("_{0}", subPatternId));
+                    patternInfo.Description += string.Format("_{0}", subPatternId);
                 }
 
                 AddPatternTabControl(subPatternTabControl, _patternAgent, patternInfo, _milCameraDisplay, _fovInfo);

@@ -98,7 +98,7 @@ namespace MilUI
                     // id and a suffix, so a main description "A" becomes "A_2" for sub id 2.
                     patternInfo = _patternInfo.Clone() as PatternInfo;
                     patternInfo.SetPatternSubId(subId);
-                    patternInfo.Description += string.Format(string.Format("_{0}", subId));
+                    patternInfo.Description += string.Format("_{0}", subId);
                 }
                 AddPatternTabControl(subPatternTabControl, _patternAgent, patternInfo, _milCameraDisplay, _fovInfo);
             }

@@ -85,10 +85,10 @@ namespace MilUI
             
             var msgs = new List<string>
             {
-                string.Format($"I.P({imagePosition.X:0.00}, {imagePosition.Y:0.00})"),
-                string.Format($"I.O({imageOffset.X:0.00}, {imageOffset.Y:0.00})"),
-                string.Format($"S.P({stageSpacePos.X:0.00}, {stageSpacePos.Y:0.00})"),
-                string.Format($"S.O({stageSpaceOffset.X:0.00}, {stageSpaceOffset.Y:0.00})"),
+                $"I.P({imagePosition.X:0.00}, {imagePosition.Y:0.00})",
+                $"I.O({imageOffset.X:0.00}, {imageOffset.Y:0.00})",
+                $"S.P({stageSpacePos.X:0.00}, {stageSpacePos.Y:0.00})",
+                $"S.O({stageSpaceOffset.X:0.00}, {stageSpaceOffset.Y:0.00})",
             };
 
             DisplayDrawer.AddTextList(_displayId, graphicContext, graphicListId, color, milGraphics, _imageSize, imagePosition, msgs);

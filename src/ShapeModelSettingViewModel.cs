@@ -186,8 +186,8 @@ namespace MilUI
             IsPatternRegistered = isPatternRegistered;
             // Drives the sub-pattern buttons: copy applies only to a sub-pattern not yet
             // registered.
-            IsSubPatternRegistered = (IsSubPattern && isPatternRegistered)? true : false;
-            IsSubPatternNotRegistered = (IsSubPattern && !isPatternRegistered) ? true : false;
+            IsSubPatternRegistered = IsSubPattern && isPatternRegistered;
+            IsSubPatternNotRegistered = IsSubPattern && !isPatternRegistered;
         }
 
         private void VisibleChanged(object obj)
@@ -290,8 +290,8 @@ namespace MilUI
 
         private void CloseWindow(object obj)
         {
-            Window widow = obj as Window;
-            widow?.Close();
+            Window window = obj as Window;
+            window?.Close();
         }
         private void CloseChildWindow()
         {

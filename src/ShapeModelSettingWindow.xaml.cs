@@ -87,7 +87,7 @@ namespace MilUI
                 {
                     SubPatternInfo = _patternInfo.Clone() as PatternInfo;
                     SubPatternInfo.SetPatternSubId(subPatternIndex);
-                    SubPatternInfo.Description = _patternInfo.Description + string.Format($"_{subPatternIndex}");
+                    SubPatternInfo.Description = _patternInfo.Description + $"_{subPatternIndex}";
                 }
 
                 AddPatternTabControl(subPatternTabControl, _patternAgent, SubPatternInfo, _milCameraDisplay, _fovInfo);

@@ -14,7 +14,7 @@ namespace MilUI
     /// </summary>
     public partial class ShapeSettingWindow : Window, IPatternSettingWindow
     {
-        public string WINDOW_TITLE { get { return $"Shape Setting"; } }
+        public string WINDOW_TITLE { get { return "Shape Setting"; } }
         /// <summary>
         /// Builds the child view for the model type of the train parameter, so the window content
         /// depends on that type at construction.

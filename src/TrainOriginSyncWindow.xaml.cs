@@ -15,7 +15,7 @@ namespace MilUI
         #endregion
 
         #region Properties
-        public string WINDOW_TITLE { get { return $"Train Origin Sync"; } }
+        public string WINDOW_TITLE { get { return "Train Origin Sync"; } }
         #endregion
 
         #region Constructors
