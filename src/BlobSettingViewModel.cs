@@ -167,9 +167,9 @@ namespace MilUI
         {
             if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()) == false)
             {
-                if (0 == _patternAgent.Create(_patternInfo))
+                if (ErrorCodes.FUNC_OK == _patternAgent.Create(_patternInfo))
                 {
-                    if (0 == _patternAgent.Save(_patternInfo))
+                    if (ErrorCodes.FUNC_OK == _patternAgent.Save(_patternInfo))
                     {
                         IsPatternRegistered = true;
 
@@ -216,7 +216,7 @@ namespace MilUI
                 {
                     if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()))
                     {
-                        if (_patternAgent.Remove(_patternInfo) == 0)
+                        if (_patternAgent.Remove(_patternInfo) == ErrorCodes.FUNC_OK)
                         {
                             IsPatternRegistered = false;
                         }

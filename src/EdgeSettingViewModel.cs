@@ -171,7 +171,7 @@ namespace MilUI
             {
                 // Because of short-circuiting, Save runs only if Create returns 0. The flag and
                 // the message need both calls to return 0.
-                if(_patternAgent.Create(_patternInfo) == 0 && _patternAgent.Save(_patternInfo) == 0)
+                if(_patternAgent.Create(_patternInfo) == ErrorCodes.FUNC_OK && _patternAgent.Save(_patternInfo) == ErrorCodes.FUNC_OK)
                 {
                     IsPatternRegistered = true; 
                     MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_RegisterCompleted);
@@ -187,7 +187,7 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != 0 || _patternAgent.Save(_patternInfo) != 0)
+            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != ErrorCodes.FUNC_OK || _patternAgent.Save(_patternInfo) != ErrorCodes.FUNC_OK)
             {
                 MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
                 return;
@@ -213,7 +213,7 @@ namespace MilUI
                 {
                     if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()) == true)
                     {
-                        if (_patternAgent.Remove(_patternInfo) == 0)
+                        if (_patternAgent.Remove(_patternInfo) == ErrorCodes.FUNC_OK)
                         {
                             IsPatternRegistered = false;
                         }

@@ -226,7 +226,7 @@ namespace MilUI
             if (ret.Equals(System.Windows.MessageBoxResult.Yes))
             {
                 var srcPattern = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
-                if (_patternAgent.CopyPattern(srcPattern.GetPatternIndex(), _patternInfo.GetPatternIndex()) == 0)
+                if (_patternAgent.CopyPattern(srcPattern.GetPatternIndex(), _patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
                 {
                     InitRunParam();
                     InitFixturePatterns();
@@ -244,9 +244,9 @@ namespace MilUI
         {
             if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()) == false)
             {
-                if (_patternAgent.Create(_patternInfo) == 0)
+                if (_patternAgent.Create(_patternInfo) == ErrorCodes.FUNC_OK)
                 {
-                    if (_patternAgent.Save(_patternInfo) == 0)
+                    if (_patternAgent.Save(_patternInfo) == ErrorCodes.FUNC_OK)
                     {
                         InitRunParam();
                         InitFixturePatterns();
@@ -264,7 +264,7 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != 0 || _patternAgent.Save(_patternInfo) != 0)
+            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != ErrorCodes.FUNC_OK || _patternAgent.Save(_patternInfo) != ErrorCodes.FUNC_OK)
             {
                 MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
                 return;
@@ -292,7 +292,7 @@ namespace MilUI
                 if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()))
                 {
                     // Buttons switch to the unregistered state only when removal returns 0.
-                    if (_patternAgent.Remove(_patternInfo) == 0)
+                    if (_patternAgent.Remove(_patternInfo) == ErrorCodes.FUNC_OK)
                     {
                         UpdateControlButtons(false);
                     }
@@ -405,7 +405,7 @@ namespace MilUI
                         trainParam.TrainRoi = trainRoi.Clone() as ROI;
                         trainParam.TrainOrigin = trainOrigin.Clone() as Cross;
 
-                        if (_patternAgent.Train(_patternInfo, trainParam) != 0)
+                        if (_patternAgent.Train(_patternInfo, trainParam) != ErrorCodes.FUNC_OK)
                         {
                             MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_TrainFailed);
                             return;

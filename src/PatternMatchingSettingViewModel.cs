@@ -220,7 +220,7 @@ namespace MilUI
                 // Pattern Index 0에 등록된 Pattern을 가져온다.
                 PatternInfo patternInfoZero = this._patternAgent.GetMainPatternInfo(this._patternInfo.GetPatternIndex());
 
-                if (this._patternAgent.CopyPattern(patternInfoZero.GetPatternIndex(), this._patternInfo.GetPatternIndex()) == 0)
+                if (this._patternAgent.CopyPattern(patternInfoZero.GetPatternIndex(), this._patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
                 {
                     this.InitRunParam();
                     this.InitFixturePatterns();
@@ -240,9 +240,9 @@ namespace MilUI
         {
             if (!this._patternAgent.IsPatternExist(this._patternInfo.GetPatternIndex()))
             {
-                if (this._patternAgent.Create(this._patternInfo) == 0)
+                if (this._patternAgent.Create(this._patternInfo) == ErrorCodes.FUNC_OK)
                 {
-                    if (this._patternAgent.Save(this._patternInfo) == 0)
+                    if (this._patternAgent.Save(this._patternInfo) == ErrorCodes.FUNC_OK)
                     {
                         this.InitRunParam();
                         this.InitFixturePatterns();
@@ -267,7 +267,7 @@ namespace MilUI
                 RunParam.SetFindROI(this._cameraDisplay.GetFindRoi().Clone() as ROI);
             }
 
-            if (this._patternAgent.SetRunParam(this._patternInfo, this.RunParam) != 0 || this._patternAgent.Save(this._patternInfo) != 0)
+            if (this._patternAgent.SetRunParam(this._patternInfo, this.RunParam) != ErrorCodes.FUNC_OK || this._patternAgent.Save(this._patternInfo) != ErrorCodes.FUNC_OK)
             {
                 MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_SaveFailed);
                 return;
@@ -299,7 +299,7 @@ namespace MilUI
             {
                 if (this._patternAgent.IsPatternExist(this._patternInfo.GetPatternIndex()))
                 {
-                    if (this._patternAgent.Remove(this._patternInfo) == 0)
+                    if (this._patternAgent.Remove(this._patternInfo) == ErrorCodes.FUNC_OK)
                     {
                         this.UpdateControlButtons(false);
                     }
@@ -419,7 +419,7 @@ namespace MilUI
                                 TrainImage = image,
                                 TrainRoi = trainRoi.Clone() as ROI,
                                 TrainOrigin = trainOrigin.Clone() as Cross
-                            }) != 0)
+                            }) != ErrorCodes.FUNC_OK)
                             {
                                 MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_TrainFailed);
                                 return;

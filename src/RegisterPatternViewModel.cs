@@ -173,7 +173,7 @@ namespace MilUI {
             // Create returns 0 on success. Any other value shows an error and leaves the window
             // open.
             int result = _patternAgent.Create(_patternInfo);
-            if (result == 0) {
+            if (result == ErrorCodes.FUNC_OK) {
                 // Run parameters are set after Create and before Save, so the block ids are stored
                 // with the pattern.
                 SetRunParamForPatternBlock();
