@@ -217,7 +217,7 @@ namespace MilUI
         GCHandle ThisPtr;
 
         MIL_DISP_HOOK_FUNCTION_PTR MouseLeftDownHookFuncPtr;
-        MIL_DISP_HOOK_FUNCTION_PTR MouseLeftMoveHookFuncPtr;
+        MIL_DISP_HOOK_FUNCTION_PTR MouseMoveHookFuncPtr;
         MIL_DISP_HOOK_FUNCTION_PTR MouseRightDownHookFuncPtr;
         MIL_DISP_HOOK_FUNCTION_PTR MouseWheelHookFuncPtr;
 
@@ -235,14 +235,14 @@ namespace MilUI
             // library holds only a function pointer. A delegate with no managed reference could be
             // collected while the hook is still live.
             MouseLeftDownHookFuncPtr = MouseLeftDownHookFunc;
-            MouseLeftMoveHookFuncPtr = MouseMoveHookFunc;
+            MouseMoveHookFuncPtr = MouseMoveHookFunc;
             MouseRightDownHookFuncPtr = MouseRightDownHookFunc;
             MouseWheelHookFuncPtr = MouseWheelHookFunc;
 
             // Each hook is registered with the same user-data pointer it is later unhooked with.
             // RemoveHookFunc must pass the identical handle and delegate for the unhook to match.
             MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_LEFT_BUTTON_DOWN, MouseLeftDownHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
-            MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_MOVE, MouseLeftMoveHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
+            MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_MOVE, MouseMoveHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
             MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_RIGHT_BUTTON_DOWN, MouseRightDownHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
             MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_WHEEL, MouseWheelHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
         }
@@ -1439,7 +1439,7 @@ namespace MilUI
             RemoveMultiRoiChangedEvent();
 
             MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_LEFT_BUTTON_DOWN + MIL.M_UNHOOK, MouseLeftDownHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
-            MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_MOVE + MIL.M_UNHOOK, MouseLeftMoveHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
+            MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_MOVE + MIL.M_UNHOOK, MouseMoveHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
             MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_RIGHT_BUTTON_DOWN + MIL.M_UNHOOK, MouseRightDownHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
             MIL.MdispHookFunction(DisplayId, MIL.M_MOUSE_WHEEL + MIL.M_UNHOOK, MouseWheelHookFuncPtr, GCHandle.ToIntPtr(ThisPtr));
 
@@ -1448,7 +1448,7 @@ namespace MilUI
             ThisPtr.Free();
 
             MouseLeftDownHookFuncPtr = null;
-            MouseLeftMoveHookFuncPtr = null;
+            MouseMoveHookFuncPtr = null;
             MouseRightDownHookFuncPtr = null;
             GraphicSelectionModifiedHookFuncPtr = null;
         }

@@ -185,13 +185,13 @@ namespace MilUI
             MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_rectVertical), MIL.M_DEFAULT, (int)CustomGraphicAttribute.OriginY, dstPoint.Y);
         }
         /// <summary>
-        /// The horizontal bar takes verticalThicknessght as its height and the vertical bar takes
+        /// The horizontal bar takes verticalThickness as its height and the vertical bar takes
         /// horizontalThickness as its width, matching AddShapeGuide.
         /// </summary>
-        public void SliderChanged(double width, double height, double horizontalThickness, double verticalThicknessght)
+        public void SliderChanged(double width, double height, double horizontalThickness, double verticalThickness)
         {
             MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_rectHorizontal), MIL.M_DEFAULT, (int)CustomGraphicAttribute.DimensionX, width);
-            MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_rectHorizontal), MIL.M_DEFAULT, (int)CustomGraphicAttribute.DimensionY, verticalThicknessght);
+            MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_rectHorizontal), MIL.M_DEFAULT, (int)CustomGraphicAttribute.DimensionY, verticalThickness);
 
             MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_rectVertical), MIL.M_DEFAULT, (int)CustomGraphicAttribute.DimensionX, horizontalThickness);
             MIL.MgraControlList(_staticGraphicList, MIL.M_GRAPHIC_LABEL(_rectVertical), MIL.M_DEFAULT, (int)CustomGraphicAttribute.DimensionY, height);

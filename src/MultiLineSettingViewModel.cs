@@ -203,25 +203,25 @@ namespace MilUI
             var mainPatterns = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId());
             var subPatterns = _patternAgent.GetSubPatterns(_patternInfo);
 
-            var _target_patterns = new List<PatternInfo>();
-            _target_patterns.AddRange(mainPatterns);
-            _target_patterns.AddRange(subPatterns);
+            var targetPatterns = new List<PatternInfo>();
+            targetPatterns.AddRange(mainPatterns);
+            targetPatterns.AddRange(subPatterns);
 
             // Every main and sub pattern tied to this pattern is saved, not only the one open
             // here, so a single save writes back all find regions shown.
-            for (int i = 0; i < _target_patterns.Count; i++)
+            for (int i = 0; i < targetPatterns.Count; i++)
             {
-                var rp = _patternAgent.GetRunParam(_target_patterns[i]) as LineFinderRunParam;
+                var rp = _patternAgent.GetRunParam(targetPatterns[i]) as LineFinderRunParam;
                 // The find region is read back from the display by position, so entry i of the
                 // combined main-then-sub list pairs with the i-th region handle; keep both lists
                 // in the same order. Before SetFindROI has drawn them, the stored region stays.
                 if (roi_num != null && roi_num.TryGetValue(i, out MIL_INT roiLabel))
                     rp.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
-                ret = _patternAgent.SetRunParam(_target_patterns[i], rp);
+                ret = _patternAgent.SetRunParam(targetPatterns[i], rp);
                 saved &= ret == ErrorCodes.FUNC_OK;
                 // One failing pattern does not stop the rest; the failure is returned once all
                 // have been saved.
-                ret = _patternAgent.Save(_target_patterns[i]);
+                ret = _patternAgent.Save(targetPatterns[i]);
                 saved &= ret == ErrorCodes.FUNC_OK;
             }
             return saved;
