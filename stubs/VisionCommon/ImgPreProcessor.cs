@@ -125,7 +125,6 @@ namespace MilPattern
             }
         }
 
-        /// <summary>The first band of a buffer as 8-bit grey, row by row (deeper pixels keep their top 8 bits).</summary>
         /// <summary>
         /// Blackens the pixels where the chosen image of the MaskingImages folder is black; a missing
         /// file or one of another size masks nothing.
@@ -145,6 +144,7 @@ namespace MilPattern
             }
         }
 
+        /// <summary>The first band of a buffer as 8-bit grey, row by row (deeper pixels keep their top 8 bits).</summary>
         internal static byte[] GetPixels(MIL_ID image, out int width, out int height)
         {
             ImageSize size = MilEnvironment.GetImageSize(image);

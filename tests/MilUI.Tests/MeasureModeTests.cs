@@ -57,7 +57,6 @@ namespace MilUI.Tests
             Assert.Equal((100.0, 100.0, 130.0, 140.0), _bench.Items[2].Seg(0));
             Assert.Equal(new[] { "50.0000 [px]", "0.8544 [mm]", "53.1301 [deg]" }, _bench.Texts);
 
-            var labels = _bench.Items.Count;
             _bench.Right(200, 200);
             _bench.Right(260, 190, Shift);
             Assert.Equal((200.0, 200.0, 260.0, 200.0), _bench.Items.Last(g => g.Kind == "line").Seg(0));
