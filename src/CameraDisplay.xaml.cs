@@ -35,7 +35,7 @@ namespace MilUI
 
         List<MIL_INT> _multiGraphicLabels = new List<MIL_INT>();
 
-        Dictionary<int, MIL_INT> send_dic = new Dictionary<int, MIL_INT>();
+        Dictionary<int, MIL_INT> _multiRoiLabels = new Dictionary<int, MIL_INT>();
 
         const double DEFAULT_IMAGE_WIDTH = 2500d;
         const double DEFAULT_IMAGE_HEIGHT = 2500d;
@@ -827,7 +827,7 @@ namespace MilUI
 
             return (int)RetCode.OK;
         }
-        public int AddFindMultiRoi(List<(int, ROI)> findRois, out Dictionary<int, MIL_INT> roi_num, bool isRotatable = false, eColor color = eColor.FindRoi)
+        public int AddFindMultiRoi(List<(int, ROI)> findRois, out Dictionary<int, MIL_INT> roiLabels, bool isRotatable = false, eColor color = eColor.FindRoi)
         {
             // Calling this again replaces the previous multi-ROI set, even an empty one. Its
             // rectangles are deleted by their labels and its hooks dropped before the labels are
@@ -842,7 +842,7 @@ namespace MilUI
             SetMultiRoiChangedEvent();
             // A fresh dictionary is used per call, so numbers from a previous set never resolve to
             // stale labels.
-            send_dic = new Dictionary<int, MIL_INT>();
+            _multiRoiLabels = new Dictionary<int, MIL_INT>();
 
             foreach (var findRoi in findRois)
             {
@@ -868,12 +868,12 @@ namespace MilUI
 
                 // If two entries share the same number, the later rectangle's label wins. Both
                 // rectangles are still drawn.
-                send_dic[findRoi.Item1] = label;
+                _multiRoiLabels[findRoi.Item1] = label;
             }
 
             // The caller receives a copy, so changes to it cannot disturb the lookup used by the
             // selection callback.
-            roi_num = new Dictionary<int, MIL_INT>(send_dic);
+            roiLabels = new Dictionary<int, MIL_INT>(_multiRoiLabels);
 
             return (int)RetCode.OK;
         }
@@ -1414,10 +1414,10 @@ namespace MilUI
 
                     if (result == 1)
                     {
-                        // send_dic maps the caller's ROI number to its graphic label. The reverse
-                        // lookup publishes that number. Only the first selected label is reported
-                        // per callback, and 1 is returned once it has been published.
-                        foreach (var item in send_dic)
+                        // _multiRoiLabels maps the caller's ROI number to its graphic label. The
+                        // reverse lookup publishes that number. Only the first selected label is
+                        // reported per callback, and 1 is returned once it has been published.
+                        foreach (var item in _multiRoiLabels)
                         {
                             if (item.Value == label)
                             {

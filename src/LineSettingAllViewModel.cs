@@ -210,7 +210,7 @@ namespace MilUI
                 _cameraDisplay.ClearMeasureGraphics();
                 _cameraDisplay.RemoveMultiRoiChangedEvent();
                 // The multi-ROI graphics are gone, so their labels are dropped with them.
-                roi_num = null;
+                _roiLabels = null;
             }
             else
             {
@@ -274,7 +274,7 @@ namespace MilUI
         }
         /// <summary>
         /// Writes the ROIs currently on the display back into the run parameters of every main and
-        /// sub-pattern, then saves each one. Entry i of roi_num, filled by AddFindMultiRoi in
+        /// sub-pattern, then saves each one. Entry i of _roiLabels, filled by AddFindMultiRoi in
         /// SetFindROI, is read as the ROI of list entry i; a pattern with no entry (none drawn yet)
         /// keeps its stored ROI. Every pattern is saved even after a failure; true only when all
         /// were set and saved.
@@ -292,7 +292,7 @@ namespace MilUI
             {
                 var runParam = _patternAgent.GetRunParam(patternInfoList[i]) as LineFinderRunParam;
 
-                if (roi_num != null && roi_num.TryGetValue(i, out MIL_INT roiLabel))
+                if (_roiLabels != null && _roiLabels.TryGetValue(i, out MIL_INT roiLabel))
                 {
                     runParam.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
                 }
@@ -302,7 +302,7 @@ namespace MilUI
                 saved &= _patternAgent.Save(patternInfoList[i]) == eError_V.eNO_ERROR;
             }
 
-            // Redraws the ROIs from the saved parameters and refills roi_num.
+            // Redraws the ROIs from the saved parameters and refills _roiLabels.
             SetFindROI(null);
             return saved;
         }
@@ -400,7 +400,7 @@ namespace MilUI
         /// Filled by AddFindMultiRoi in SetFindROI, keyed by position in its pattern list. Null
         /// before the first call and after the view is hidden.
         /// </summary>
-        Dictionary<int, MIL_INT> roi_num;
+        Dictionary<int, MIL_INT> _roiLabels;
         /// <summary>
         /// Draws the ROI of the main pattern with this pattern's id, plus the ROIs of all
         /// sub-patterns, each labelled with its sub id and numbered by its position, as Save and
@@ -437,7 +437,7 @@ namespace MilUI
                     // corner.
                     _cameraDisplay.AddTextList(GraphicColors.SkyBlue, new ImagePoint(roi.LeftTop.X + 45, roi.LeftTop.Y - 45), strs);
                 }
-                _cameraDisplay.AddFindMultiRoi(rois, out roi_num, true);
+                _cameraDisplay.AddFindMultiRoi(rois, out _roiLabels, true);
             }
         }
 

@@ -58,7 +58,7 @@ namespace MilUI
         private FovInfo _fovInfo;
 
         private System.Windows.Window _childWindow = null;
-        private Dictionary<int, MIL_INT> roi_num;
+        private Dictionary<int, MIL_INT> _roiLabels;
 
         public MultiLineSettingViewModel(PatternAgentBase patternAgent, PatternInfo patternInfo, CameraDisplay milcameraDisplay, FovInfo fovInfo)
         {
@@ -215,7 +215,7 @@ namespace MilUI
                 // The find region is read back from the display by position, so entry i of the
                 // combined main-then-sub list pairs with the i-th region handle; keep both lists
                 // in the same order. Before SetFindROI has drawn them, the stored region stays.
-                if (roi_num != null && roi_num.TryGetValue(i, out MIL_INT roiLabel))
+                if (_roiLabels != null && _roiLabels.TryGetValue(i, out MIL_INT roiLabel))
                     rp.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
                 ret = _patternAgent.SetRunParam(targetPatterns[i], rp);
                 saved &= ret == ErrorCodes.FUNC_OK;
@@ -312,7 +312,7 @@ namespace MilUI
                 ImageSize imageSize = MilEnvironment.GetImageSize(image);
                 var patterns = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId()).Concat(_patternAgent.GetSubPatterns(_patternInfo));
                 var rois = patterns.Select((p, i) => (i, GetFindROIFromRunParam(imageSize, _patternAgent.GetRunParam(p) as LineFinderRunParam))).ToList();
-                _cameraDisplay.AddFindMultiRoi(rois, out roi_num, true);
+                _cameraDisplay.AddFindMultiRoi(rois, out _roiLabels, true);
             }
         }
 
