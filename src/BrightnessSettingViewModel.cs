@@ -146,7 +146,8 @@ namespace MilUI
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
             // 그 전에.. runparam이 update가 되어 있어야 함.
-            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != (int)eErrorCode.OK || _patternAgent.Save(_patternInfo) != (int)eErrorCode.OK)
+            bool isSet = _patternAgent.SetRunParam(_patternInfo, RunParam) == (int)eErrorCode.OK;
+            if (_patternAgent.Save(_patternInfo) != (int)eErrorCode.OK || !isSet)
             {
                 MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
                 return;

@@ -187,7 +187,8 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != ErrorCodes.FUNC_OK || _patternAgent.Save(_patternInfo) != ErrorCodes.FUNC_OK)
+            bool isSet = _patternAgent.SetRunParam(_patternInfo, RunParam) == ErrorCodes.FUNC_OK;
+            if (_patternAgent.Save(_patternInfo) != ErrorCodes.FUNC_OK || !isSet)
             {
                 MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
                 return;

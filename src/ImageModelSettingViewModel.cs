@@ -264,12 +264,14 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != ErrorCodes.FUNC_OK || _patternAgent.Save(_patternInfo) != ErrorCodes.FUNC_OK)
+            bool isSet = _patternAgent.SetRunParam(_patternInfo, RunParam) == ErrorCodes.FUNC_OK;
+            bool isSaved = _patternAgent.Save(_patternInfo) == ErrorCodes.FUNC_OK;
+            InitIsMainPatternTrained();
+            if (!isSet || !isSaved)
             {
                 MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
                 return;
             }
-            InitIsMainPatternTrained();
             MessageBoxUtil.ShowMessageBoxOk(StrTokens.MSG_O_SaveCompleted);
         }
 

@@ -267,7 +267,8 @@ namespace MilUI
                 RunParam.SetFindROI(this._cameraDisplay.GetFindRoi().Clone() as ROI);
             }
 
-            if (this._patternAgent.SetRunParam(this._patternInfo, this.RunParam) != ErrorCodes.FUNC_OK || this._patternAgent.Save(this._patternInfo) != ErrorCodes.FUNC_OK)
+            bool isSet = this._patternAgent.SetRunParam(this._patternInfo, this.RunParam) == ErrorCodes.FUNC_OK;
+            if (this._patternAgent.Save(this._patternInfo) != ErrorCodes.FUNC_OK || !isSet)
             {
                 MessageBoxUtil.ShowMessageBoxError(Resources.StrTokens.MSG_E_SaveFailed);
                 return;

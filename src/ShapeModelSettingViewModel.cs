@@ -251,7 +251,8 @@ namespace MilUI
             {
                 RunParam.SetFindROI(_cameraDisplay.GetFindRoi().Clone() as ROI);
             }
-            if (_patternAgent.SetRunParam(_patternInfo, RunParam) != (int)eRetCode.R_OK || _patternAgent.Save(_patternInfo) != (int)eRetCode.R_OK)
+            bool isSet = _patternAgent.SetRunParam(_patternInfo, RunParam) == (int)eRetCode.R_OK;
+            if (_patternAgent.Save(_patternInfo) != (int)eRetCode.R_OK || !isSet)
             {
                 MessageBoxUtil.ShowMessageBoxError(StrTokens.MSG_E_SaveFailed);
                 return;
