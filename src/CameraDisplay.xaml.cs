@@ -671,6 +671,14 @@ namespace MilUI
             if (ROI.IsNullOrEmpty(roi) == false)
             {
                 DisplayDrawer.AddRoi(GraphicContext, StaticGraphicList, ColorConverter.ConvertColor(color), _patternResultGraphics, roi, isRotatable);
+
+                // A rotatable ROI is drawn editable, and rotation is switched on for its label.
+                if (isRotatable)
+                {
+                    MIL_INT label = (MIL_INT)MIL.M_NULL;
+                    MIL.MgraInquireList(StaticGraphicList, MIL.M_LIST, MIL.M_DEFAULT, 1520, ref label);
+                    MIL.MgraControlList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(label), MIL.M_DEFAULT, 52, MIL.M_ENABLE);
+                }
             }
         }
 

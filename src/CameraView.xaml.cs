@@ -437,12 +437,19 @@ namespace MilUI
             // An empty path means the user cancelled or the dialog failed.
             if (filePath != string.Empty)
             {
-                // The board type and slot from the camera config decide where the image buffer is
-                // allocated.
-                var image = (MIL_ID)_ImageManager.LoadImage(filePath, _CamConfig.CamConnConfig.BoardType, _CamConfig.CamConnConfig.BoardSlotPos);
-                milCameraDisplay.SetImage(image);
-                // Old measurement graphics are removed because they belong to the previous image.
-                milCameraDisplay.ClearMeasureGraphics(eGraphicToClear.ALL);
+                try
+                {
+                    // The board type and slot from the camera config decide where the image buffer
+                    // is allocated.
+                    var image = (MIL_ID)_ImageManager.LoadImage(filePath, _CamConfig.CamConnConfig.BoardType, _CamConfig.CamConnConfig.BoardSlotPos);
+                    milCameraDisplay.SetImage(image);
+                    // Old measurement graphics are removed because they belong to the previous image.
+                    milCameraDisplay.ClearMeasureGraphics(eGraphicToClear.ALL);
+                }
+                catch (Exception ex)
+                {
+                    _Logger.E(ex.Message, nameof(OnLoadImage));
+                }
             }
         }
 

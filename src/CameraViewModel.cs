@@ -60,6 +60,10 @@ namespace MilUI
         private CamConfig _CamConfig;
         private eDisplayType _DisplayType;
         private MIL_ID _GrabImage = MIL.M_NULL;
+        /// <summary>
+        /// Guards _GrabImage: a device event may rebuild it on another thread while a grab uses it.
+        /// </summary>
+        private readonly object _GrabImageLock = new object();
         private CameraDisplay _MilCameraDisplay;
         private bool _isCollapsed = false;
         private FovInfo _FovInfo;
@@ -119,7 +123,7 @@ namespace MilUI
                     .Subscribe(x =>
                     {
                         // Runs on whatever thread publishes the event, not necessarily the UI
-                        // thread.
+                        // thread, so the rebuild waits for a grab that uses the buffer.
                         InitGrabImageBuffer();
                     });
             }
@@ -133,11 +137,14 @@ namespace MilUI
             // Free
             try
             {
-                // The old buffer is released before cloning; on the first call _GrabImage is still
-                // M_NULL.
-                MilEnvironment.FreeImage(_GrabImage);
-                _GrabImage = MIL.M_NULL;
-                _GrabImage = (MIL_ID)_CameraAgent.CloneImageBuffer();
+                lock (_GrabImageLock)
+                {
+                    // The old buffer is released before cloning; on the first call _GrabImage is
+                    // still M_NULL.
+                    MilEnvironment.FreeImage(_GrabImage);
+                    _GrabImage = MIL.M_NULL;
+                    _GrabImage = (MIL_ID)_CameraAgent.CloneImageBuffer();
+                }
             }
             catch (Exception ex)
             {
@@ -183,9 +190,12 @@ namespace MilUI
         /// </summary>
         public void DoGrab(object o)
         {
-            object grabImage = _GrabImage;
-            _CameraAgent.GrabSync(_MilCameraDisplay, ref grabImage);
-            _GrabImage = (MIL_ID)grabImage;
+            lock (_GrabImageLock)
+            {
+                object grabImage = _GrabImage;
+                _CameraAgent.GrabSync(_MilCameraDisplay, ref grabImage);
+                _GrabImage = (MIL_ID)grabImage;
+            }
         }
 
         /// <summary>
@@ -333,8 +343,11 @@ namespace MilUI
         public void Dispose()
         {
             RemoveObservable();
-            MilEnvironment.FreeImage(_GrabImage);
-            _GrabImage = MIL.M_NULL;
+            lock (_GrabImageLock)
+            {
+                MilEnvironment.FreeImage(_GrabImage);
+                _GrabImage = MIL.M_NULL;
+            }
         }
         private void RemoveObservable()
         {
