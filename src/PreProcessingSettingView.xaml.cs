@@ -199,6 +199,8 @@ namespace MilUI
             // the snapshot.
             SetParam();
             InitDefaultParam();
+            // The bindings read the clone before it was padded, so they read it again.
+            OnPropertyChanged(nameof(PreProcParam));
 
             MilEnvironment.CopyImage(_srcImage, _displayImage);
 

@@ -55,12 +55,13 @@ namespace MilUI
 
         /// <summary>
         /// Runs on every close, including Apply, Cancel and the title bar. It unsubscribes the
-        /// sliders and frees the view's image buffers.
+        /// sliders and frees the view's image buffers, then raises Closing for subscribers.
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
             _preProcessingSettingView.Dispose();
             _preProcessingSettingView.DataContext = null;
+            base.OnClosing(e);
         }
     }
 }

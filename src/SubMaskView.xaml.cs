@@ -51,9 +51,9 @@ namespace MilUI
             {
                 MIL_ID maskImageId = MIL.M_NULL;
 
-                string maskLayout = GetMaskLayout();
                 try
                 {
+                    string maskLayout = GetMaskLayout();
                     // Removal happens before the copy, so with Clear Others checked every existing
                     // sub-pattern 1 to 5 is gone even if the copy later fails.
                     if (IsClearOthersEnabled())

@@ -44,12 +44,13 @@ namespace MilUI
         #endregion
 
         /// <summary>
-        /// Disposes the view on every close request; the base OnClosing is not called, so the close
-        /// is never cancelled here.
+        /// Disposes the view on every close request without cancelling, then raises Closing for
+        /// subscribers.
         /// </summary>
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             _subMaskView.Dispose();
+            base.OnClosing(e);
         }
     }
 }
