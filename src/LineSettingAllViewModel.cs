@@ -117,15 +117,15 @@ namespace MilUI
             // _patternInfo.
             Update();
 
-            // The PATTERN_EDITTING event carries, in Param, a position in the list of main
-            // patterns followed by sub-patterns. CloseWindow disposes the subscription.
+            // The PATTERN_EDITTING event carries, in Param, the sub id of the clicked ROI. Hiding
+            // the view disposes the subscription and showing it subscribes again.
             _eventDisposable = VisionEnv.AuroraEnv.EventObservable.AsObservable(VisionEventId.PATTERN_EDITTING).Subscribe(eventMessage => UpdateIdx(eventMessage));
         }
 
         /// <summary>
-        /// Param is taken as an index into main patterns followed by sub-patterns. With 1 main and
-        /// 3 sub-patterns, 0 selects the main pattern and 2 selects the second sub-pattern. The
-        /// existence check is made on _patternInfo's index, not on the selected entry.
+        /// Param is taken as the sub id of an entry in main patterns followed by sub-patterns: 0
+        /// selects the main pattern and 2 selects sub-pattern 2. The existence check is made on
+        /// _patternInfo's index, not on the selected entry.
         /// </summary>
         object UpdateIdx(EventMessage eventMessage)
         {
@@ -139,10 +139,11 @@ namespace MilUI
             patternInfoList.AddRange(subPatternList);
             if (_patternAgent.IsPatternExist(_patternInfo.GetPatternIndex()))
             {
-                RunParam = _patternAgent.GetRunParam(patternInfoList[idx]) as LineFinderRunParam;
+                PatternInfo selected = patternInfoList.Find(x => x.GetPatternSubId() == idx);
+                RunParam = _patternAgent.GetRunParam(selected) as LineFinderRunParam;
                 // Points the display's graphic events at the selected pattern so angle edits come
                 // back to this view model.
-                _cameraDisplay.SetGraEventSubscriber(patternInfoList[idx], this);
+                _cameraDisplay.SetGraEventSubscriber(selected, this);
             }
             else
             {
@@ -196,8 +197,9 @@ namespace MilUI
 
         /// <summary>
         /// obj must be a boxed bool. Hiding closes the preprocessing window, clears find and
-        /// measure graphics and removes the multi-ROIs with their changed event. Showing clears
-        /// only previous find and measure results.
+        /// measure graphics, removes the multi-ROIs with their changed event and disposes the
+        /// PATTERN_EDITTING subscription. Showing clears previous find and measure results and
+        /// subscribes again.
         /// </summary>
         private void VisibleChanged(object obj)
         {
@@ -211,11 +213,14 @@ namespace MilUI
                 _cameraDisplay.RemoveMultiRoiChangedEvent();
                 // The multi-ROI graphics are gone, so their labels are dropped with them.
                 _roiLabels = null;
+                _eventDisposable?.Dispose();
             }
             else
             {
                 _cameraDisplay.ClearFindGraphics();
                 _cameraDisplay.ClearMeasureGraphics();
+                _eventDisposable?.Dispose();
+                _eventDisposable = VisionEnv.AuroraEnv.EventObservable.AsObservable(VisionEventId.PATTERN_EDITTING).Subscribe(eventMessage => UpdateIdx(eventMessage));
             }
         }
 
@@ -230,7 +235,7 @@ namespace MilUI
             {
                 var src = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
 
-                if (_patternAgent.CopyPattern(src.GetPatternIndex(), _patternInfo.GetPatternIndex()) == eError_V.eNO_ERROR)
+                if (src != null && _patternAgent.CopyPattern(src.GetPatternIndex(), _patternInfo.GetPatternIndex()) == eError_V.eNO_ERROR)
                 {
                     InitRunParam();
                     InitFixturePatterns();
@@ -274,10 +279,10 @@ namespace MilUI
         }
         /// <summary>
         /// Writes the ROIs currently on the display back into the run parameters of every main and
-        /// sub-pattern, then saves each one. Entry i of _roiLabels, filled by AddFindMultiRoi in
-        /// SetFindROI, is read as the ROI of list entry i; a pattern with no entry (none drawn yet)
-        /// keeps its stored ROI. Every pattern is saved even after a failure; true only when all
-        /// were set and saved.
+        /// sub-pattern, then saves each one. The entry of _roiLabels under a pattern's sub id, filled
+        /// by AddFindMultiRoi in SetFindROI, is read as its ROI; a pattern with no entry (none drawn
+        /// yet, or created after) keeps its stored ROI. Every pattern is saved even after a
+        /// failure; true only when all were set and saved.
         /// </summary>
         public bool Save()
         {
@@ -292,7 +297,7 @@ namespace MilUI
             {
                 var runParam = _patternAgent.GetRunParam(patternInfoList[i]) as LineFinderRunParam;
 
-                if (_roiLabels != null && _roiLabels.TryGetValue(i, out MIL_INT roiLabel))
+                if (_roiLabels != null && _roiLabels.TryGetValue(patternInfoList[i].GetPatternSubId(), out MIL_INT roiLabel))
                 {
                     runParam.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
                 }
@@ -342,7 +347,6 @@ namespace MilUI
             if (window != null)
             {
                 window.Close();
-                _eventDisposable?.Dispose();
             }
         }
 
@@ -397,14 +401,14 @@ namespace MilUI
         }
 
         /// <summary>
-        /// Filled by AddFindMultiRoi in SetFindROI, keyed by position in its pattern list. Null
-        /// before the first call and after the view is hidden.
+        /// Filled by AddFindMultiRoi in SetFindROI, keyed by sub id. Null before the first call and
+        /// after the view is hidden.
         /// </summary>
         Dictionary<int, MIL_INT> _roiLabels;
         /// <summary>
         /// Draws the ROI of the main pattern with this pattern's id, plus the ROIs of all
-        /// sub-patterns, each labelled with its sub id and numbered by its position, as Save and
-        /// UpdateIdx read it. Does nothing when the display has no image.
+        /// sub-patterns, each labelled and numbered with its sub id, as Save and UpdateIdx read it.
+        /// Does nothing when the display has no image.
         /// </summary>
         private void SetFindROI(object obj)
         {
@@ -432,7 +436,7 @@ namespace MilUI
                     var roi = GetFindROIFromRunParam(imageSize, runParam);
                     List<string> strs = new List<string>();
                     strs.Add($"{item.GetPatternSubId()}");
-                    rois.Add((rois.Count, roi));
+                    rois.Add((item.GetPatternSubId(), roi));
                     // The label sits 45 pixels right of and 45 pixels above the ROI's left-top
                     // corner.
                     _cameraDisplay.AddTextList(GraphicColors.SkyBlue, new ImagePoint(roi.LeftTop.X + 45, roi.LeftTop.Y - 45), strs);

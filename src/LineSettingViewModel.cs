@@ -209,7 +209,7 @@ namespace MilUI
                 // Copies from the main pattern of this slot onto this slot; the confirmation text
                 // refers to pattern zero as the source.
                 PatternInfo patternInfo = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
-                if (_patternAgent.CopyPattern(patternInfo.GetPatternIndex(), _patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
+                if (patternInfo != null && _patternAgent.CopyPattern(patternInfo.GetPatternIndex(), _patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
                 {
                     InitRunParam();
                     InitFixturePatterns();

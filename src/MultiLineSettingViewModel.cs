@@ -154,7 +154,7 @@ namespace MilUI
                 // The copy source is the main pattern for this index, so a sub pattern takes the
                 // main pattern's settings.
                 PatternInfo pi = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
-                int ret = _patternAgent.CopyPattern(pi.GetPatternIndex(), _patternInfo.GetPatternIndex());
+                int ret = pi == null ? ErrorCodes.FUNC_FAIL : _patternAgent.CopyPattern(pi.GetPatternIndex(), _patternInfo.GetPatternIndex());
                 // Zero means success; on any other value nothing in the dialog is refreshed and no
                 // message is shown.
                 if (ret == ErrorCodes.FUNC_OK)
@@ -212,10 +212,10 @@ namespace MilUI
             for (int i = 0; i < targetPatterns.Count; i++)
             {
                 var rp = _patternAgent.GetRunParam(targetPatterns[i]) as LineFinderRunParam;
-                // The find region is read back from the display by position, so entry i of the
-                // combined main-then-sub list pairs with the i-th region handle; keep both lists
-                // in the same order. Before SetFindROI has drawn them, the stored region stays.
-                if (_roiLabels != null && _roiLabels.TryGetValue(i, out MIL_INT roiLabel))
+                // The find region is read back from the display by sub id, the number SetFindROI
+                // gave it. Before SetFindROI has drawn them, or for a pattern created after, the
+                // stored region stays.
+                if (_roiLabels != null && _roiLabels.TryGetValue(targetPatterns[i].GetPatternSubId(), out MIL_INT roiLabel))
                     rp.FindROI = _cameraDisplay.GetFindRoi(roiLabel).Clone() as ROI;
                 ret = _patternAgent.SetRunParam(targetPatterns[i], rp);
                 saved &= ret == ErrorCodes.FUNC_OK;
@@ -311,7 +311,7 @@ namespace MilUI
             {
                 ImageSize imageSize = MilEnvironment.GetImageSize(image);
                 var patterns = _patternAgent.GetMainPatterns(_patternInfo).Where(x => x.GetPatternId() == _patternInfo.GetPatternId()).Concat(_patternAgent.GetSubPatterns(_patternInfo));
-                var rois = patterns.Select((p, i) => (i, GetFindROIFromRunParam(imageSize, _patternAgent.GetRunParam(p) as LineFinderRunParam))).ToList();
+                var rois = patterns.Select(p => (p.GetPatternSubId(), GetFindROIFromRunParam(imageSize, _patternAgent.GetRunParam(p) as LineFinderRunParam))).ToList();
                 _cameraDisplay.AddFindMultiRoi(rois, out _roiLabels, true);
             }
         }
