@@ -226,7 +226,7 @@ namespace MilUI
             if (ret.Equals(System.Windows.MessageBoxResult.Yes))
             {
                 var srcPattern = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
-                if (_patternAgent.CopyPattern(srcPattern.GetPatternIndex(), _patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
+                if (srcPattern != null && _patternAgent.CopyPattern(srcPattern.GetPatternIndex(), _patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
                 {
                     InitRunParam();
                     InitFixturePatterns();

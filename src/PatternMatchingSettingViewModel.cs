@@ -220,7 +220,7 @@ namespace MilUI
                 // Pattern Index 0에 등록된 Pattern을 가져온다.
                 PatternInfo patternInfoZero = this._patternAgent.GetMainPatternInfo(this._patternInfo.GetPatternIndex());
 
-                if (this._patternAgent.CopyPattern(patternInfoZero.GetPatternIndex(), this._patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
+                if (patternInfoZero != null && this._patternAgent.CopyPattern(patternInfoZero.GetPatternIndex(), this._patternInfo.GetPatternIndex()) == ErrorCodes.FUNC_OK)
                 {
                     this.InitRunParam();
                     this.InitFixturePatterns();

@@ -210,7 +210,7 @@ namespace MilUI
                 // Copies from the main pattern of this index into this pattern, then reloads its
                 // train and run parameters and fixtures.
                 PatternInfo mainPatternInfo = _patternAgent.GetMainPatternInfo(_patternInfo.GetPatternIndex());
-                if (_patternAgent.CopyPattern(mainPatternInfo.GetPatternIndex(), _patternInfo.GetPatternIndex()) == (int)eRetCode.R_OK) {
+                if (mainPatternInfo != null && _patternAgent.CopyPattern(mainPatternInfo.GetPatternIndex(), _patternInfo.GetPatternIndex()) == (int)eRetCode.R_OK) {
                     InitTrainParam();
                     InitRunParam();
                     InitFixturePatterns();
