@@ -68,6 +68,11 @@ namespace MilUI
             _CurrentPatternInfo = patternInfo;
         }
 
+        public PatternInfo GetCurrentPatternInfo()
+        {
+            return _CurrentPatternInfo;
+        }
+
         public CameraDisplay()
         {
             InitializeComponent();

@@ -176,14 +176,15 @@ namespace MilUI
             // pattern index.
             PatternIndex patternIndex = this._patternInfo.GetPatternIndex().Clone() as PatternIndex;
             patternIndex.PatternId = blockPatternIds[0]; // 선1 반영
-            // A negative id skips creation and leaves Line1ViewModel null.
-            if (patternIndex.PatternId >= 0)
+            // A negative id, or a line pattern that no longer exists, skips creation and leaves
+            // Line1ViewModel null.
+            if (patternIndex.PatternId >= 0 && _patternAgent.IsPatternExist(patternIndex))
             {
                 Line1ViewModel = new LineSettingViewModel(_patternAgent, _patternAgent.GetPatternInfo(patternIndex), _cameraDisplay, this._fovInfo);
             }
             patternIndex = this._patternInfo.GetPatternIndex().Clone() as PatternIndex;
             patternIndex.PatternId = blockPatternIds[1]; // 선2 반영
-            if (patternIndex.PatternId >= 0)
+            if (patternIndex.PatternId >= 0 && _patternAgent.IsPatternExist(patternIndex))
             {
                 Line2ViewModel = new LineSettingViewModel(_patternAgent, _patternAgent.GetPatternInfo(patternIndex), _cameraDisplay, this._fovInfo);
             }

@@ -256,9 +256,10 @@ namespace MilUI
         /// </summary>
         public bool Save()
         {
-            // The ROI drawn on the display takes precedence over the stored one; it is cloned so
-            // later edits on the display do not change the saved parameters.
-            if (_cameraDisplay.HasFindRoi())
+            // The ROI drawn on the display for this pattern takes precedence over the stored one
+            // (the line width and intersection windows show two lines on one display); it is
+            // cloned so later edits on the display do not change the saved parameters.
+            if (_cameraDisplay.HasFindRoi() && _cameraDisplay.GetCurrentPatternInfo() == _patternInfo)
             {
                 RunParam.FindROI = _cameraDisplay.GetFindRoi().Clone() as ROI;
             }
@@ -401,9 +402,9 @@ namespace MilUI
             {
                 MIL_ID currentCameraImageID = _cameraDisplay.GetImage();
 
-                // Copies the on-screen ROI into the run parameters before they are pushed to the
-                // agent, so the search uses what the user sees.
-                if (_cameraDisplay.HasFindRoi())
+                // Copies this pattern's on-screen ROI into the run parameters before they are pushed
+                // to the agent, so the search uses what the user sees.
+                if (_cameraDisplay.HasFindRoi() && _cameraDisplay.GetCurrentPatternInfo() == _patternInfo)
                 {
                     RunParam.FindROI = _cameraDisplay.GetFindRoi().Clone() as ROI;
                 }

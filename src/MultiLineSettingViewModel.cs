@@ -132,12 +132,15 @@ namespace MilUI
             // this cast throw.
             var isVisible = (bool)obj;
 
-            // On hide, the preprocessing window is closed and find graphics cleared; on show, old
-            // find and measure graphics are cleared so stale results are not shown.
+            // On hide, the preprocessing window is closed and find graphics cleared, the multi-ROIs
+            // with their labels too; on show, old find and measure graphics are cleared so stale
+            // results are not shown.
             if (isVisible == false)
             {
                 CloseChildWindow();
                 ClosingWindow();
+                _cameraDisplay.RemoveMultiRoiChangedEvent();
+                _roiLabels = null;
             }
             else
             {
