@@ -680,9 +680,7 @@ namespace MilUI
                 // A rotatable ROI is drawn editable, and rotation is switched on for its label.
                 if (isRotatable)
                 {
-                    MIL_INT label = (MIL_INT)MIL.M_NULL;
-                    MIL.MgraInquireList(StaticGraphicList, MIL.M_LIST, MIL.M_DEFAULT, 1520, ref label);
-                    MIL.MgraControlList(StaticGraphicList, MIL.M_GRAPHIC_LABEL(label), MIL.M_DEFAULT, 52, MIL.M_ENABLE);
+                    _patternResultGraphics.SetRotatable(true);
                 }
             }
         }
