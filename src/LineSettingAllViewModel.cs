@@ -496,7 +496,7 @@ namespace MilUI
         }
 
         /// <summary>
-        /// Only FIND_ROI is handled, and param must be a boxed double. The angle is rounded to 0.1
+        /// Only FindRoi is handled, and param must be a boxed double. The angle is rounded to 0.1
         /// degree, so 12.34 becomes 12.3. "RunParam" is raised because changing the nested angle
         /// notifies nothing by itself.
         /// </summary>

@@ -90,7 +90,7 @@ namespace MilUI
        
 
         /// <summary>
-        /// Only FIND_ROI is handled, and param must be a boxed double rounded to 0.1 degree (12.34
+        /// Only FindRoi is handled, and param must be a boxed double rounded to 0.1 degree (12.34
         /// becomes 12.3). The whole RunParam is re-announced because the nested angle change
         /// notifies nothing.
         /// </summary>
