@@ -365,16 +365,13 @@ namespace MilUI
 
         public void UpdateAngleOfRoi(eGraRoiType graRoiType, object param)
         {
-            var angle = 0.0;
-
             // Only find-region angle changes are taken; other region types are ignored and the
             // param is not cast.
             if (graRoiType == eGraRoiType.FindRoi)
             {
-                angle = (double)param;
                 // The angle is kept to one decimal degree, e.g. 12.347 becomes 12.3, so the stored
                 // value matches what the dialog shows.
-                RunParam.FindROI.Angle.Degree = Math.Round(angle, 1);
+                RunParam.FindROI.Angle.Degree = Math.Round((double)param, 1);
 
                 // The angle is changed inside the existing RunParam, so the reference stays the
                 // same; this explicit notice makes bindings read the new angle.
