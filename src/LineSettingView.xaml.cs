@@ -13,13 +13,11 @@ namespace MilUI
             SetEventHandler();
         }
 
-        //?А벤??설정
         private void SetEventHandler()
         {
             sliderRoiAngle.SliderChangedEvent += SliderChangedEventHandler;
         }
 
-        //?А벤???´무
         private void ClearEventHandler()
         {
             sliderRoiAngle.SliderChangedEvent -= SliderChangedEventHandler;
