@@ -90,16 +90,16 @@ namespace MilUI
             double verticalThickness = TrainParam.VerticalThickness;
 
             MIL.MgraColor(_graphicContext, MIL.M_COLOR_RED);
-            var rect0 = new ROI(imageCenter, width, verticalThickness);
-            MIL.MgraRectAngle(_graphicContext, _staticGraphicList, rect0.CenterX, rect0.CenterY, rect0.Width, rect0.Height, 0, MIL.M_CENTER_AND_DIMENSION);
+            var horizontalRect = new ROI(imageCenter, width, verticalThickness);
+            MIL.MgraRectAngle(_graphicContext, _staticGraphicList, horizontalRect.CenterX, horizontalRect.CenterY, horizontalRect.Width, horizontalRect.Height, 0, MIL.M_CENTER_AND_DIMENSION);
             _trainGraphics.Add();
             _trainGraphics.SetSelectable(false);
             // The label has to be read right after each Add, before the next shape is drawn,
             // because GetLastLabel returns the most recent graphic.
             _rectHorizontal = _trainGraphics.GetLastLabel();
 
-            var rect1 = new ROI(imageCenter, horizontalThickness, height);
-            MIL.MgraRectAngle(_graphicContext, _staticGraphicList, rect1.CenterX, rect1.CenterY, rect1.Width, rect1.Height, 0, MIL.M_CENTER_AND_DIMENSION);
+            var verticalRect = new ROI(imageCenter, horizontalThickness, height);
+            MIL.MgraRectAngle(_graphicContext, _staticGraphicList, verticalRect.CenterX, verticalRect.CenterY, verticalRect.Width, verticalRect.Height, 0, MIL.M_CENTER_AND_DIMENSION);
             _trainGraphics.Add();
             _trainGraphics.SetSelectable(false);
             _rectVertical = _trainGraphics.GetLastLabel();
