@@ -224,20 +224,20 @@ namespace MilUI
             if (result == MessageBoxResult.Yes)
             {
                 bool isSaved = true;
-                foreach (TrainOriginInfo vi in TrainOriginInfos)
+                foreach (TrainOriginInfo originInfo in TrainOriginInfos)
                 {
                     // The reference pattern is compared by its pattern info and left unchanged.
-                    if (vi.PaternInfo == TrainOriginInfos[SelectedPatternIndex].PaternInfo)
+                    if (originInfo.PaternInfo == TrainOriginInfos[SelectedPatternIndex].PaternInfo)
                         continue;
 
-                    IPatternTrain pattern = _patternAgent.GetPattern(vi.PaternInfo) as IPatternTrain;
-                    ImageTrainParam pparam = pattern.GetTrainParam() as ImageTrainParam;
+                    IPatternTrain pattern = _patternAgent.GetPattern(originInfo.PaternInfo) as IPatternTrain;
+                    ImageTrainParam trainParam = pattern.GetTrainParam() as ImageTrainParam;
                     
                     // New origin is the old model origin plus the offset, rounded to one decimal;
                     // an origin of (20.0, 30.0) with offset (10, -5) becomes (30.0, 25.0).
-                    Cross newTrainOriginInModel = new Cross(new ImagePoint(Math.Round(pparam.TrainOriginInModel.Origin.X + vi.OriginOffset.X, 1), 
-                                                                 Math.Round(pparam.TrainOriginInModel.Origin.Y + vi.OriginOffset.Y, 1)));
-                    _logger.I($"oldTrainOrigin : {pparam.TrainOriginInModel}, offset : {vi.OriginOffset}");
+                    Cross newTrainOriginInModel = new Cross(new ImagePoint(Math.Round(trainParam.TrainOriginInModel.Origin.X + originInfo.OriginOffset.X, 1), 
+                                                                 Math.Round(trainParam.TrainOriginInModel.Origin.Y + originInfo.OriginOffset.Y, 1)));
+                    _logger.I($"oldTrainOrigin : {trainParam.TrainOriginInModel}, offset : {originInfo.OriginOffset}");
                     _logger.I($"newTrainOrigin : {newTrainOriginInModel.Origin}");
                     (pattern as IPatternMask).SetTrainOrigin(newTrainOriginInModel);
 
@@ -247,7 +247,7 @@ namespace MilUI
                     }
                     // The pattern is now found at the reference point, so its offset is spent and a
                     // second SyncXY adds nothing.
-                    vi.OriginPoint = TrainOriginInfos[SelectedPatternIndex].OriginPoint.Clone() as ImagePoint;
+                    originInfo.OriginPoint = TrainOriginInfos[SelectedPatternIndex].OriginPoint.Clone() as ImagePoint;
                 }
                 CalcOriginOffset(SelectedPatternIndex);
                 if (!isSaved)
@@ -266,35 +266,35 @@ namespace MilUI
             if (result == MessageBoxResult.Yes)
             {
                 bool isSaved = true;
-                foreach (TrainOriginInfo vi in TrainOriginInfos)
+                foreach (TrainOriginInfo originInfo in TrainOriginInfos)
                 {
-                    if (vi.PaternInfo == TrainOriginInfos[SelectedPatternIndex].PaternInfo)
+                    if (originInfo.PaternInfo == TrainOriginInfos[SelectedPatternIndex].PaternInfo)
                         continue;
 
-                    IPatternFinder pattern = _patternAgent.GetPattern(vi.PaternInfo);
+                    IPatternFinder pattern = _patternAgent.GetPattern(originInfo.PaternInfo);
                     IPatternTrain patternTrain = pattern as IPatternTrain;
                     IPatternMask patternMask = pattern as IPatternMask;//get mask image
-                    ImageTrainParam pparam = patternTrain.GetTrainParam() as ImageTrainParam;
+                    ImageTrainParam trainParam = patternTrain.GetTrainParam() as ImageTrainParam;
                     ModelFinderRunParam runParam = pattern.GetRunParam() as ModelFinderRunParam;
 
                     MIL_ID grayModelImage = patternMask.GetGrayModelImage();
                     MIL_ID maskImage = patternMask.GetMaskImage();
                     // Rotates the mask in place about the train origin by the negated angle
                     // offset, so the mask turns the same way as the retrained model.
-                    MIL.MimRotate(maskImage, maskImage, vi.TOffset.Degree * -1, pparam.TrainOriginInModel.Origin.X, pparam.TrainOriginInModel.Origin.Y, pparam.TrainOriginInModel.Origin.X, pparam.TrainOriginInModel.Origin.Y, 64);
+                    MIL.MimRotate(maskImage, maskImage, originInfo.TOffset.Degree * -1, trainParam.TrainOriginInModel.Origin.X, trainParam.TrainOriginInModel.Origin.Y, trainParam.TrainOriginInModel.Origin.X, trainParam.TrainOriginInModel.Origin.Y, 64);
 
                     // The new train buffer reaches 100 pixels past the right and bottom edges of
                     // the train ROI, so the copied model image fits at the ROI position.
-                    ImageSize imageSize = new ImageSize() { Width = (int)(pparam.TrainRoi.Right + 100), Height = (int)(pparam.TrainRoi.Bottom + 100), Channel = 1, BitDepth = 8 };
+                    ImageSize imageSize = new ImageSize() { Width = (int)(trainParam.TrainRoi.Right + 100), Height = (int)(trainParam.TrainRoi.Bottom + 100), Channel = 1, BitDepth = 8 };
                     MIL_ID newTrainImage = MilEnvironment.GetCompatibleGrayImageBuffer(imageSize, MilEnvironment.GetSystemOfBuffer(maskImage));
-                    MIL.MbufCopyClip(grayModelImage, newTrainImage, (int)pparam.TrainRoi.Left, (int)pparam.TrainRoi.Top);
+                    MIL.MbufCopyClip(grayModelImage, newTrainImage, (int)trainParam.TrainRoi.Left, (int)trainParam.TrainRoi.Top);
 
-                    pparam.TrainImage = newTrainImage;
+                    trainParam.TrainImage = newTrainImage;
                     // The ROI angle carries the offset, so training applies the rotation to the
                     // model.
-                    pparam.TrainRoi.Angle = Angle.CreateWithDegree(vi.TOffset.Degree);
+                    trainParam.TrainRoi.Angle = Angle.CreateWithDegree(originInfo.TOffset.Degree);
 
-                    patternTrain.Train(pparam);
+                    patternTrain.Train(trainParam);
 
                     // The rotated mask is set after training, so it applies to the newly trained
                     // model.
@@ -308,7 +308,7 @@ namespace MilUI
                         isSaved = false;
                     }
                     // The pattern now takes the reference angle, so its angle offset is spent.
-                    vi.T = TrainOriginInfos[SelectedPatternIndex].T.Clone() as Angle;
+                    originInfo.T = TrainOriginInfos[SelectedPatternIndex].T.Clone() as Angle;
 
                     MilEnvironment.FreeImage(grayModelImage);
                     MilEnvironment.FreeImage(maskImage);
