@@ -334,16 +334,16 @@ namespace MilUI
             // dialog is cancelled or anything throws.
             try
             {
-                string appPath = Path.Combine(VisionSettingManager.VisionSetting.RootDirPath, "MaskingImages");
-                if (!Directory.Exists(appPath))
+                string maskingDirPath = Path.Combine(VisionSettingManager.VisionSetting.RootDirPath, "MaskingImages");
+                if (!Directory.Exists(maskingDirPath))
                 {
-                    Directory.CreateDirectory(appPath);
+                    Directory.CreateDirectory(maskingDirPath);
                 }
 
                 System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog();
                 ofd.Multiselect = false;
                 ofd.Filter = "All files (*.*)|*.*";
-                ofd.InitialDirectory = appPath;
+                ofd.InitialDirectory = maskingDirPath;
                 if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     return ofd.FileName;
@@ -358,10 +358,10 @@ namespace MilUI
 
         private void BtnOpenMaskingImageFolder_Click(object sender, RoutedEventArgs e)
         {
-            var load = GetLoadFilePath();
+            var filePath = GetLoadFilePath();
             // Only the file name is kept, not the folder it was picked from.
-            if (load != "")
-                PreProcParam.CustomizeMaskParam.MaskingImageName = Path.GetFileName(load);
+            if (filePath != "")
+                PreProcParam.CustomizeMaskParam.MaskingImageName = Path.GetFileName(filePath);
         }
     }
 }
