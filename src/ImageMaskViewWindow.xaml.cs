@@ -6,11 +6,11 @@ using VisionCommon;
 
 namespace MilUI
 {
+    /// <summary>
+    /// Hosts one ImageMaskView for the given pattern, created in CreateView.
+    /// </summary>
     public partial class ImageMaskViewWindow : Window, IPatternSettingWindow
     {
-        /// <summary>
-        /// Hosts one ImageMaskView for the given pattern, created in CreateView.
-        /// </summary>
         public string WINDOW_TITLE => "Mask Window";
         ImageMaskView _imageMaskView;
 
@@ -40,11 +40,11 @@ namespace MilUI
         }
 
         /// <summary>
-        /// The mask view is created here and disposed only when this window starts closing.
+        /// The mask view is disposed only when this window starts closing.
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
-            ((IDisposable)_imageMaskView).Dispose();
+            _imageMaskView.Dispose();
         }
     }
 }
