@@ -164,7 +164,7 @@ namespace MilUI
         }
         private double GetOffsetY(eArrowDirection arrowDirection)
         {
-            // Image Y grows downward, so Up is negative. With MoveStep 10, UpLeft moves by (-10,
+            // Image Y grows downward, so Up is negative. With MoveStep 10, LeftUp moves by (-10,
             // -10).
             if (((int)arrowDirection & (int)eArrowDirection.Up) != 0)
             {

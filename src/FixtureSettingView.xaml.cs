@@ -9,7 +9,7 @@ namespace MilUI
     /// </summary>
     public partial class FixtureSettingView : UserControl
     {
-        #region "ataBinding 변수"
+        #region "DataBinding 변수"
 
         /// <summary>
         /// Static initializers run in textual order, so this field must stay above the
