@@ -20,7 +20,7 @@ namespace Matrox.MatroxImagingLibrary
         public const long M_DEFAULT = 0x10000000;
         public const long M_ENABLE = -1001;
         public const long M_DISABLE = -1002;
-        /// <summary>Index naming a whole graphic list (the value DisplayDrawer and MilGraphics also write).</summary>
+        /// <summary>Index naming a whole graphic list.</summary>
         public const long M_LIST = 0x08000000;
         /// <summary>Added to a hook type to remove that hook.</summary>
         public const long M_UNHOOK = 0x04000000;
