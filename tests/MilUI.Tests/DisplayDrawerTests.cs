@@ -21,10 +21,10 @@ namespace MilUI.Tests
         [Fact]
         public void AddRoi_DrawsTheTurnedRectangleAboutItsCentre_EditableOrLocked()
         {
-            DisplayDrawer.AddRoi(_bench.Context, _bench.List, 0x400000FF, _graphics, new ROI(10, 20, 110, 70, Angle.CreateWithDegree(30)), true);
+            DisplayDrawer.AddRoi(_bench.Context, _bench.List, MIL.M_COLOR_RED, _graphics, new ROI(10, 20, 110, 70, Angle.CreateWithDegree(30)), true);
             DisplayDrawer.AddRoi(_bench.Context, _bench.List, 0x4000FF00, _graphics, new ROI(0, 0, 4, 4), false);
             var items = _bench.Items;
-            Assert.Equal(("rect-angle", 60.0, 45.0, 100.0, 50.0, 30.0, 0x400000FFL), (items[0].Kind, items[0].X[0], items[0].Y[0], items[0].SizeX, items[0].SizeY, items[0].Angle, items[0].Color));
+            Assert.Equal(("rect-angle", 60.0, 45.0, 100.0, 50.0, 30.0, MIL.M_COLOR_RED), (items[0].Kind, items[0].X[0], items[0].Y[0], items[0].SizeX, items[0].SizeY, items[0].Angle, items[0].Color));
             Assert.Equal(new double[] { MIL.M_ENABLE, MIL.M_ENABLE, MIL.M_DISABLE, MIL.M_DISABLE },
                 new[] { _bench.Control(items[0].Label, Editable), _bench.Control(items[0].Label, Selectable), _bench.Control(items[1].Label, Editable), _bench.Control(items[1].Label, Selectable) });
             _graphics.Clear();
@@ -49,7 +49,7 @@ namespace MilUI.Tests
             DisplayDrawer.AddTextList(_bench.Display, _bench.Context, _bench.List, 0x40FFFFFF, _graphics, Bench.Size(5000, 5000), new ImagePoint(5, 5), new List<string> { "a", "b" });
             DisplayDrawer.AddColorTextList(_bench.Display, _bench.Context, _bench.List, _graphics, Bench.Size(5000, 5000), new ImagePoint(300, 5),
                 new List<ColorText> { new ColorText { Color = eColor.Red, Text = "NG" }, new ColorText { Color = eColor.Green, Text = "OK" } });
-            Assert.Equal(new[] { ("a", 5.0, 0x40FFFFFFL), ("b", 175.0, 0x40FFFFFFL), ("NG", 5.0, 0x400000FFL), ("OK", 125.0, 0x4000FF00L) },
+            Assert.Equal(new[] { ("a", 5.0, 0x40FFFFFFL), ("b", 175.0, 0x40FFFFFFL), ("NG", 5.0, MIL.M_COLOR_RED), ("OK", 125.0, 0x4000FF00L) },
                 _bench.Items.Select(g => (g.Text, g.Y[0], g.Color)));
         }
 
