@@ -9,7 +9,8 @@ namespace MilUI
     public partial class ShapeModelSettingView : UserControl
     {
         /// <summary>
-        /// Host with an empty grid and no handlers of its own.
+        /// ShapeModelSettingWindow sets a ShapeModelSettingViewModel as DataContext; visibility
+        /// changes run its CMD_VisibleChanged.
         /// </summary>
         public ShapeModelSettingView()
         {
