@@ -74,24 +74,24 @@ namespace MilUI
         void AddSubPatternTabControl(TabControl subPatternTabControl)
         {
             // Sub IDs 1 to 4, so the window has five tabs including the main one.
-            for (int subIndex = 1; subIndex < 5; subIndex++)
+            for (int subPatternId = 1; subPatternId < 5; subPatternId++)
             {
-                PatternInfo foundPattern = null;
-                PatternIndex subPatternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, subIndex);
+                PatternInfo subPatternInfo = null;
+                PatternIndex subPatternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, subPatternId);
                 if (_patternAgent.IsPatternExist(subPatternIndex))
                 {
-                    foundPattern = _patternAgent.GetPatternInfo(subPatternIndex);
+                    subPatternInfo = _patternAgent.GetPatternInfo(subPatternIndex);
                 }
                 else
                 {
                     // An unregistered slot gets a clone of the main pattern info, so the main info
                     // stays unchanged. For example, sub ID 2 of "Align" becomes "Align_2".
-                    foundPattern = _patternInfo.Clone() as PatternInfo;
-                    foundPattern.SetPatternSubId(subIndex);
-                    foundPattern.Description += "_" + subIndex;
+                    subPatternInfo = _patternInfo.Clone() as PatternInfo;
+                    subPatternInfo.SetPatternSubId(subPatternId);
+                    subPatternInfo.Description += "_" + subPatternId;
                 }
 
-                AddPatternTabControl(subPatternTabControl, _patternAgent, foundPattern, _milCameraDisplay, _fovInfo);
+                AddPatternTabControl(subPatternTabControl, _patternAgent, subPatternInfo, _milCameraDisplay, _fovInfo);
             }
         }
 

@@ -61,19 +61,19 @@ namespace MilUI {
 
         private void AddSubPatternTabControl(TabControl subPatternTabControl) {
             // Sub ids run from 1 to 4. The main pattern is added first as its own tab.
-            for (int patternId = 1; patternId < 5; patternId++) {
+            for (int subPatternId = 1; subPatternId < 5; subPatternId++) {
                 PatternInfo patternInfo;
-                PatternIndex patternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, patternId);
+                PatternIndex patternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, subPatternId);
                 // A stored sub pattern is edited as stored. Otherwise a clone of the main pattern
                 // stands in and is not stored here.
                 if (_patternAgent.IsPatternExist(patternIndex)) {
                     patternInfo = _patternAgent.GetPatternInfo(patternIndex);
                 } else {
                     patternInfo = _patternInfo.Clone() as PatternInfo;
-                    patternInfo.SetPatternSubId(patternId);
+                    patternInfo.SetPatternSubId(subPatternId);
                     // A new sub pattern gets the id as a suffix, e.g. "Mark" becomes "Mark_3" for
                     // sub id 3.
-                    patternInfo.Description += string.Format("_{0}", patternId);
+                    patternInfo.Description += string.Format("_{0}", subPatternId);
                 }
                 AddPatternTabControl(subPatternTabControl, _patternAgent, patternInfo, _milCameraDisplay, _fovInfo);
             }

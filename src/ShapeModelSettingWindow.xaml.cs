@@ -75,10 +75,10 @@ namespace MilUI
         private void AddSubPatternTabControl(TabControl subPatternTabControl)
         {
             // Adds sub-patterns 1 through 4, one tab each, after the main pattern.
-            for (int subPatternIndex = 1; subPatternIndex < 5; ++subPatternIndex)
+            for (int subPatternId = 1; subPatternId < 5; ++subPatternId)
             {
                 PatternInfo SubPatternInfo;
-                PatternIndex patternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, subPatternIndex);
+                PatternIndex patternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, subPatternId);
                 if (_patternAgent.IsPatternExist(patternIndex))
                 {
                      SubPatternInfo = _patternAgent.GetPatternInfo(patternIndex);
@@ -86,8 +86,8 @@ namespace MilUI
                 else
                 {
                     SubPatternInfo = _patternInfo.Clone() as PatternInfo;
-                    SubPatternInfo.SetPatternSubId(subPatternIndex);
-                    SubPatternInfo.Description = _patternInfo.Description + $"_{subPatternIndex}";
+                    SubPatternInfo.SetPatternSubId(subPatternId);
+                    SubPatternInfo.Description = _patternInfo.Description + $"_{subPatternId}";
                 }
 
                 AddPatternTabControl(subPatternTabControl, _patternAgent, SubPatternInfo, _milCameraDisplay, _fovInfo);
