@@ -500,7 +500,7 @@ namespace MilUI
                 MIL_ID image = _cameraDisplay.GetImage();
                 PatternResult result;
 
-                bool isFoundPattern = false;
+                bool foundOnly = false;
 
                 // The display's find ROI overrides RunParam and is pushed to the agent before
                 // Find, so the search uses what the user drew.
@@ -513,7 +513,7 @@ namespace MilUI
                 _cameraDisplay.ClearMeasureGraphics(eGraphicToClear.All);
                 _patternAgent.SetRunParam(_patternInfo, RunParam);
                 result = _patternAgent.Find(_patternInfo, image, null);
-                _patternAgent.Draw(_patternInfo, result, _cameraDisplay, isFoundPattern);
+                _patternAgent.Draw(_patternInfo, result, _cameraDisplay, foundOnly);
 
                 if (result.Status == eFoundStatus.NotFound)
                 {
