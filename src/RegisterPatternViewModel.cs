@@ -139,7 +139,7 @@ namespace MilUI {
             if (IsPatternBlock == false) { return; }
 
             List<PatternInfo> mainPatterns = _patternAgent.GetMainPatterns(_patternInfo, ePatternType.Line);
-            BlockPatterns = new List<int>(mainPatterns.Select(pi => pi.GetPatternId()).ToList());
+            BlockPatterns = mainPatterns.Select(pi => pi.GetPatternId()).ToList();
             // With fewer than two line patterns, the type is forced back to Line and the user is
             // told to register lines first.
             if (PatternConstants.IsPatternBlock(_patternType) && BlockPatterns.Count < 2) {
