@@ -146,8 +146,8 @@ namespace MilUI
             CMD_SetFindROI = new DelegateCommand(SetFindROI);
             CMD_FindPattern = new DelegateCommand(FindPattern);
 
-            // Registration state must be set before the parameters load, because both load paths
-            // test whether the pattern exists.
+            // Both parameter loads ask the agent whether the pattern exists and fall back to new
+            // parameters when it does not.
             InitRegistered();
             InitTrainParam();
             InitRunParam();
