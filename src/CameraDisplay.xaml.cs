@@ -707,7 +707,7 @@ namespace MilUI
 
             MIL.MgraColor(GraphicContext, color);
 
-            MIL.MgraRectAngle(GraphicContext, StaticGraphicList, trainRoi.CenterX, trainRoi.CenterY, trainRoi.Width, trainRoi.Height, trainRoi.Angle.Degree, 2);
+            MIL.MgraRectAngle(GraphicContext, StaticGraphicList, trainRoi.CenterX, trainRoi.CenterY, trainRoi.Width, trainRoi.Height, trainRoi.Angle.Degree, MIL.M_CENTER_AND_DIMENSION);
 
             MIL.MgraInquireList(StaticGraphicList, MIL.M_LIST, MIL.M_DEFAULT, 1520, ref _trainRoiLabel);
 
@@ -817,7 +817,7 @@ namespace MilUI
 
             MIL.MgraColor(GraphicContext, (double)ColorConverter.ConvertColor(color));
 
-            MIL.MgraRectAngle(GraphicContext, StaticGraphicList, findRoi.CenterX, findRoi.CenterY, findRoi.Width, findRoi.Height, findRoi.Angle.Degree, 2);
+            MIL.MgraRectAngle(GraphicContext, StaticGraphicList, findRoi.CenterX, findRoi.CenterY, findRoi.Width, findRoi.Height, findRoi.Angle.Degree, MIL.M_CENTER_AND_DIMENSION);
 
             MIL.MgraInquireList(StaticGraphicList, MIL.M_LIST, MIL.M_DEFAULT, 1520, ref _findRoiLabel);
 
@@ -862,7 +862,7 @@ namespace MilUI
 
                 MIL.MgraRectAngle(GraphicContext, StaticGraphicList,
                                     findRoi.Item2.CenterX, findRoi.Item2.CenterY, findRoi.Item2.Width, findRoi.Item2.Height,
-                                    findRoi.Item2.Angle.Degree, 2);
+                                    findRoi.Item2.Angle.Degree, MIL.M_CENTER_AND_DIMENSION);
 
                 MIL.MgraInquireList(StaticGraphicList, MIL.M_LIST, MIL.M_DEFAULT, 1520, ref label);
 
