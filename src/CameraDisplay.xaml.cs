@@ -418,11 +418,11 @@ namespace MilUI
                 return true;
             }
 
-            var src = MilEnvironment.GetImageSize(ImageId);
-            var targ = MilEnvironment.GetImageSize(imageId);
+            var currentSize = MilEnvironment.GetImageSize(ImageId);
+            var newSize = MilEnvironment.GetImageSize(imageId);
 
-            if ((src.Width != targ.Width || src.Height != targ.Height || src.Channel != targ.Channel) ||
-                (src.BitDepth != targ.BitDepth))
+            if ((currentSize.Width != newSize.Width || currentSize.Height != newSize.Height || currentSize.Channel != newSize.Channel) ||
+                (currentSize.BitDepth != newSize.BitDepth))
             {
                 return true;
             }
@@ -1354,12 +1354,12 @@ namespace MilUI
                 return MIL.M_NULL;
             }
 
-            MIL_INT graphicModiType = MIL.M_NULL;
-            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)label), MIL.M_DEFAULT, 52, ref graphicModiType);
+            MIL_INT rotatable = MIL.M_NULL;
+            MIL.MgraInquireList(StaticGraphicList, MIL.M_GRAPHIC_LABEL((MIL_INT)label), MIL.M_DEFAULT, 52, ref rotatable);
 
             // Graphics drawn as non-rotatable are ignored here, so only ROIs added with
             // isRotatable = true report angle changes.
-            if (graphicModiType == MIL.M_DISABLE)
+            if (rotatable == MIL.M_DISABLE)
             {
                 return MIL.M_NULL;
             }
