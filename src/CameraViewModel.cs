@@ -285,20 +285,20 @@ namespace MilUI
             {
                 var recipe = VisionRecipeManager.GetFovRecipe(_FovInfo);
                 var pos = VisionRecipeManager.GetFovUiPos(recipe, _DisplayType);
-                var recipes = CameraViewManager.Instance.GetSameUiPosFovInfos(_DisplayType, pos);
+                var fovInfos = CameraViewManager.Instance.GetSameUiPosFovInfos(_DisplayType, pos);
             
-                for (int i = 0; i < recipes.Count; i++)
+                for (int i = 0; i < fovInfos.Count; i++)
                 {
-                    if (_FovInfo.Equals(recipes[i]))
+                    if (_FovInfo.Equals(fovInfos[i]))
                     {
                         int next = i + 1;
                     
-                        if (next == recipes.Count)
+                        if (next == fovInfos.Count)
                         {
                             next = 0;
                         }
 
-                        nextFovInfo = recipes[next];
+                        nextFovInfo = fovInfos[next];
                         return;
                     }
                 }
