@@ -451,9 +451,9 @@ namespace MilUI
         }
 
         //Cross 회전하기
-        private void Rotate(Angle moveAngle)
+        private void Rotate(Angle newAngle)
         {
-            SetForceOkPoint(ForceOkPoint, moveAngle);
+            SetForceOkPoint(ForceOkPoint, newAngle);
         }
 
         private void Center_Button_Click(object sender, RoutedEventArgs e)
