@@ -233,15 +233,13 @@ namespace MilUI
             // distance times one factor when pixels are not square.
             var actualDistance = GetDistance(p1, p2, this._pixelSize);
 
-            var msgList = new List<string>()
+            return new List<string>()
             {
                 string.Format("R : {0:0.0000} [px]", distance),
                 string.Format("R : {0:0.0000} [mm]", actualDistance),
                 string.Format("D : {0:0.0000} [px]", distance * 2),
                 string.Format("D : {0:0.0000} [mm]", actualDistance * 2),
             };
-
-            return msgList;
         }
 
         /// <summary>
