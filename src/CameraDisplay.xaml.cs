@@ -1232,7 +1232,7 @@ namespace MilUI
         private void SetMultiRoiChangedEvent()
         {
             _multiGraphicLabels = new List<MIL_INT>();
-            // The label list is pinned by a GCHandle, so the selection callback can recover it
+            // The label list is held by a GCHandle, so the selection callback can recover it
             // from UserDataPtr. The list is recreated here, so the handle always refers to the
             // list that AddFindMultiRoi fills next.
             _multiGraphicLabelsHandle = GCHandle.Alloc(_multiGraphicLabels);

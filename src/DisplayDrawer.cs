@@ -327,7 +327,7 @@ namespace MilUI
         public static void AddTextList(MIL_ID displayId, MIL_ID graphicContext, MIL_ID graphicListId, MIL_INT color, MilGraphics milGraphics, Aurora.Api.DataType.ImageSize imageSize, ImagePoint p, List<string> msgs)
         {
             // Line spacing scales with image height: 85 px at height 2500, or 170 px at 5000.
-            // Heights below 25 or so give a spacing of 0, so the lines overlap.
+            // Heights below 30 give a spacing of 0, so the lines overlap.
             int lineInterval = (int)(85 * (imageSize.Height / DEFAULT_IMAGE_HEIGHT));
             DisplayDrawer.AddTextList(displayId, graphicContext, graphicListId, color, milGraphics, imageSize, p, msgs, lineInterval);
         }

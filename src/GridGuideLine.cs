@@ -9,7 +9,7 @@ namespace MilUI
 {
     /// <summary>
     /// Draws the guide overlay into one graphic list; Clear removes everything added through
-    /// _milGraphics, so every draw call first clears and then re-adds.
+    /// _milGraphics, so NarrowOn and WideOn first clear and then re-add.
     /// </summary>
     public class GridGuideLine
     {
