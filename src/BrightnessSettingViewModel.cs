@@ -164,9 +164,9 @@ namespace MilUI
 
         void Delete(object obj)
         {
-            var isDelete = MessageBoxUtil.ShowMessageBoxQuestion(StrTokens.MSG_Q_Delete);
+            var result = MessageBoxUtil.ShowMessageBoxQuestion(StrTokens.MSG_Q_Delete);
 
-            if (isDelete == MessageBoxResult.Yes)
+            if (result == MessageBoxResult.Yes)
             {
                 // Removal and the IsPatternRegistered change run on the UI thread. The flag is
                 // cleared only when Remove returns OK.

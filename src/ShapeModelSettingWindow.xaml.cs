@@ -77,20 +77,20 @@ namespace MilUI
             // Adds sub-patterns 1 through 4, one tab each, after the main pattern.
             for (int subPatternId = 1; subPatternId < 5; ++subPatternId)
             {
-                PatternInfo SubPatternInfo;
+                PatternInfo subPatternInfo;
                 PatternIndex patternIndex = PatternAgentBase.GetSubPatternIndex(_patternInfo, subPatternId);
                 if (_patternAgent.IsPatternExist(patternIndex))
                 {
-                     SubPatternInfo = _patternAgent.GetPatternInfo(patternIndex);
+                     subPatternInfo = _patternAgent.GetPatternInfo(patternIndex);
                 }
                 else
                 {
-                    SubPatternInfo = _patternInfo.Clone() as PatternInfo;
-                    SubPatternInfo.SetPatternSubId(subPatternId);
-                    SubPatternInfo.Description = _patternInfo.Description + $"_{subPatternId}";
+                    subPatternInfo = _patternInfo.Clone() as PatternInfo;
+                    subPatternInfo.SetPatternSubId(subPatternId);
+                    subPatternInfo.Description = _patternInfo.Description + $"_{subPatternId}";
                 }
 
-                AddPatternTabControl(subPatternTabControl, _patternAgent, SubPatternInfo, _milCameraDisplay, _fovInfo);
+                AddPatternTabControl(subPatternTabControl, _patternAgent, subPatternInfo, _milCameraDisplay, _fovInfo);
             }
         }
 
